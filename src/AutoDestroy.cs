@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class AutoDestroy : MonoBehaviour {
+	float m_deltime;
+	public float time = 1.0f;
+	public bool collect = true;
+
+	void Update() {
+		// The countdown restarts from time on every enable, so a pooled effect gets its full
+		// lifetime each time it is reused.
+		m_deltime = m_deltime - Time.deltaTime;
+		if (m_deltime < 0) {
+			m_deltime = 0;
+			CollectEffect();
+		}
+	}
+
+	public void OnEnable() {
+		m_deltime = time;
+	}
+
+	public void CollectEffect() {
+		if (collect) {
+			// The pool is keyed by object name, so renaming a spawned effect breaks its return to
+			// the pool.
+			PoolManager.instance.Despawn(PoolManager.PoolType.TypeEffect, gameObject.name, gameObject);
+		} else {
+			GameObject.Destroy(gameObject);
+		}
+	}
+}

@@ -1,0 +1,147 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+using UnityEngine.UI;
+
+/// <summary>
+/// Text subclass that can draw one quad under the rendered glyphs, sized from fontSize and tinted
+/// with the text color.
+/// </summary>
+public class TextUnderLine : Text
+{
+	UIVertex[] m_TempVerts = new UIVertex[4];
+	public bool enabledUnderLine = true;
+
+	void AddUnderlineQuad(VertexHelper _VToFill, IList<UIVertex> _VTUT, Vector3 _VStartPos, Vector3 _VEndPos)
+	{
+		Vector3[] vVertices = new Vector3[4];
+
+		vVertices[0] = _VStartPos;
+		// The end point is a glyph's fourth vertex, so the bar is stretched by 0.9 of fontSize to
+		// reach past the last glyph; the thickness is 0.1 of fontSize.
+		vVertices[1] = _VEndPos + new Vector3(fontSize * 0.9f, 0f);
+		vVertices[2] = _VEndPos + new Vector3(fontSize * 0.9f, fontSize * 0.1f);
+		vVertices[3] = _VStartPos + new Vector3(0f, fontSize * 0.1f);
+
+		for (int i = 0; i < 4; i++)
+		{
+			// Only vertex uv and other data come from the "_" glyph; positions are replaced, so
+			// the underscore texels stretch across the whole bar.
+			int nIndex = i & 3;
+
+			m_TempVerts[nIndex] = _VTUT[i % 4];
+			m_TempVerts[nIndex].color = color;
+			m_TempVerts[nIndex].position = vVertices[i];
+
+			if (nIndex == 3)
+			{
+				_VToFill.AddUIVertexQuad(m_TempVerts);
+			}
+		}
+	}
+    protected override void OnPopulateMesh(VertexHelper toFill)
+    {
+        if (font == null)
+            return;
+
+        // We don't care if we the font Texture changes while we are doing our Update.
+        // The end result of cachedTextGenerator will be valid for this instance.
+        // Otherwise we aren't looking to start filling the mesh.
+        m_DisableFontTextureRebuiltCallback = true;
+
+        var extents = rectTransform.rect.size;
+
+        var settings = GetGenerationSettings(extents);
+        cachedTextGenerator.Populate(text, settings);
+
+        var rect = rectTransform.rect;
+        // Pivot comes from the default font data's alignment, not from this label's own alignment
+        // setting.
+        var anchorPos = FontData.defaultFontData.alignment;
+        var textAnchorPivot = GetTextAnchorPivot(anchorPos);
+
+        Vector2 rtPivot = Vector2.zero;
+        rtPivot.x = textAnchorPivot.x == 1 ? rect.xMax : rect.xMin;
+        rtPivot.y = textAnchorPivot.y == 0 ? rect.yMin : rect.yMax;
+        var offset = PixelAdjustPoint(rtPivot) - rtPivot;
+
+        var verts = cachedTextGenerator.verts;
+        var unitsPerPixel = 1 / pixelsPerUnit;
+        //Last 4 verts are always a new line...
+        int vertCount = verts.Count - 4;
+
+		Vector3 vStartPos = Vector3.zero;
+		Vector3 vEndPos = Vector3.zero;
+        float fLine = 0f;
+
+        toFill.Clear();
+		if (offset != Vector2.zero)
+		{
+			for (int i = 0; i < vertCount; ++i)
+			{
+				int tempVertsIndex = i & 3;
+				m_TempVerts[tempVertsIndex] = verts[i];
+				m_TempVerts[tempVertsIndex].position *= unitsPerPixel;
+				m_TempVerts[tempVertsIndex].position.x += offset.x;
+				m_TempVerts[tempVertsIndex].position.y += offset.y;
+				if (tempVertsIndex == 3)
+				{
+					toFill.AddUIVertexQuad(m_TempVerts);
+
+					// Zero marks "unset", so a glyph whose fourth vertex lands exactly at the
+					// origin would not be taken as the start.
+					if(vStartPos == Vector3.zero)
+					vStartPos = m_TempVerts[tempVertsIndex].position;
+
+					vEndPos = m_TempVerts[tempVertsIndex].position;
+
+					// fLine starts at 0 and only moves down, so the bar sits at the lowest glyph
+					// bottom but never above y = 0.
+					if(fLine > m_TempVerts[tempVertsIndex].position.y)
+					fLine = m_TempVerts[tempVertsIndex].position.y;
+				}
+			}
+		}
+		else
+		{
+			for (int i = 0; i < vertCount; ++i)
+			{
+				int tempVertsIndex = i & 3;
+				m_TempVerts[tempVertsIndex] = verts[i];
+				m_TempVerts[tempVertsIndex].position *= unitsPerPixel;
+				if (tempVertsIndex == 3)
+				{
+					toFill.AddUIVertexQuad(m_TempVerts);
+
+					if(vStartPos == Vector3.zero)
+					vStartPos = m_TempVerts[tempVertsIndex].position;
+
+					vEndPos = m_TempVerts[tempVertsIndex].position;
+
+					if(fLine > m_TempVerts[tempVertsIndex].position.y)
+					fLine = m_TempVerts[tempVertsIndex].position.y;
+				}
+			}
+		}
+
+		vStartPos.y = fLine;
+		vEndPos.y = fLine;
+       try
+	   {
+      		// Regenerates the cached text as "_" to borrow its vertices; the generator no longer
+      		// holds the label text after this.
+      		cachedTextGenerator.Populate("_", settings);
+      		var tUnderlineVerts = cachedTextGenerator.verts;
+			if(enabledUnderLine)
+      		AddUnderlineQuad(toFill, tUnderlineVerts, vStartPos, vEndPos);
+	   }
+	   catch(Exception ex)
+	   {
+		  Logger.Error("-------- TextUnderLine, msg = {0}", ex.Message);
+	   }
+        // Restored on every path past the font check, since exceptions from the underline step are
+        // caught and logged.
+        m_DisableFontTextureRebuiltCallback = false;
+    }
+
+}
