@@ -290,8 +290,23 @@ public class ResPackHelper : Singleton<ResPackHelper>
 
 			if (checkUpdate && !m_package_files.ContainsValue(hash) && !File.Exists(CHelper.persistentPathPlatform + hash))
 			{
-				m_down_load_files.Add(hash);
-				m_down_load_size += ((hash & 0xFFFFFFC0L) >> 6);
+				int type = GetResType(hash);
+				if (type == 0)
+				{
+					m_down_load_files.Add(hash);
+					m_down_load_size += ((hash & 0xFFFFFFC0L) >> 6);
+				}
+				// types above 0 are not downloaded during the update: kept per type for the background downloads
+				else
+				{
+					if (!m_downLoad_types.ContainsKey(type))
+					{
+						m_downLoad_types.Add(type, new ResDownLoadType { res = new List<ResDownLoad>() });
+					}
+					m_downLoad_types[type].res.Add(new ResDownLoad { resType = type, name = hash, size = GetResSize(hash) });
+					m_downLoad_types[type].totalSize += GetResSize(hash);
+					m_downLoad_types[type].totalCount++;
+				}
 			}
 		}
 

@@ -141,7 +141,6 @@ public class ResUpdateHelper : Singleton<ResUpdateHelper>
 	{
 		// 下载数累加
 		Singleton<ResPackHelper>.instance.finish++;
-		Singleton<ResPackHelper>.instance.finishSize += data.Length;
 
 		string name = (string)param;
 		if(error || data==null || data.Length==0)
@@ -151,6 +150,7 @@ public class ResUpdateHelper : Singleton<ResUpdateHelper>
 			OnUpdateFinish ();
 			return;
 		}
+		Singleton<ResPackHelper>.instance.finishSize += data.Length;
 
 		string path = CHelper.persistentPathPlatform + name;
 		SaveResToLocal (data, param, path);

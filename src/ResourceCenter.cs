@@ -476,7 +476,7 @@ public class ResourceCenter : Singleton<ResourceCenter>
 
         Apply(name, delegate(UnityEngine.Object obj) 
             {
-                SceneManager.LoadScene(scene);
+                UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
             }, AssetType.TypeNormal);
     }
 

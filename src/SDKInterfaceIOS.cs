@@ -87,12 +87,9 @@ public class SDKInterfaceIOS : J8SDKInterface
     [DllImport("__Internal")]
     private static extern void CSGame_SetClipboard(string str);
 
-    /// <summary>
-    /// Empty body: unlike the other Valvavio wrappers this does not forward to
-    /// TGYueYuGame_TYYGetInfo, so calling it has no effect.
-    /// </summary>
     public void ValvavioYueYuTYYGetInfo(string RoleId, string RoleName, string RoleLv, string ServerId, string ServerName, string Attach)
     {
+        TGYueYuGame_TYYGetInfo(RoleId, RoleName, RoleLv, ServerId, ServerName, Attach);
     }
 
     public void ValvavioBeforeGetSeverId(string serverId)
