@@ -249,11 +249,15 @@ public class DynamicShadow : MonoBehaviour
 		{
 			return;
 		}
+		if(FindTarget(trans) == null)
+		{
+			m_targets.Add(trans);
+		}
 	}
 	
 	public void RemoveTarget(Transform trans)
 	{
-	
+		m_targets.Remove(trans);
 	}    
 	
 	//设置投影方向

@@ -12,6 +12,6 @@ public class NavMoveController : MonoBehaviour {
 	}
 
 	public bool CheckReady() {
-		return true;
+		return m_ready;
 	}
 }

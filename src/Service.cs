@@ -12,10 +12,10 @@ using System.Threading;
 public class Service
 {
     // Connection states returned by Process: 0 none, 1 connecting, 2 connected, 3 lost (or failed).
-    public const int StateNone = 0;
-    public const int StateConnecting = 1;
-    public const int StateConnected = 2;
-    public const int StateLost = 3;
+    const int StateNone = 0;
+    const int StateConnecting = 1;
+    const int StateConnected = 2;
+    const int StateLost = 3;
 
     const int m_connect_timeout = 5000;
     const int m_max_message = 16 * 1024 * 1024;

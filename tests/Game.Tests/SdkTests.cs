@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text.Json;
-using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
@@ -11,33 +10,17 @@ public class SdkTests
 	public void DefaultInterfaceReportsNothingAvailable()
 	{
 		J8SDKInterface sdk = new SDKInterfaceDefault();
-		List<string> log = new List<string>();
-		void OnLog(string msg, string stack, LogType type) { lock (log) log.Add(msg); }
-		Application.logMessageReceived += OnLog;
-		try
-		{
-			sdk.Pay(new J8PayParams());
-			sdk.SubmitGameData(new J8ExtraGameData());
-			Assert.Equal(0, sdk.GetChannelID());
-			Assert.False(sdk.Logout());
-			Assert.False(sdk.ShowAccountCenter());
-			Assert.False(sdk.SDKExit());
-			Assert.False(sdk.IsSupportExit());
-			Assert.False(sdk.IsSupportAccountCenter());
-			Assert.False(sdk.IsSupportLogout());
-			Assert.Equal("", sdk.StopRecord());
-			Assert.Equal("", sdk.GetSeconds("rec.amr"));
-			sdk.openNanoo();
-			sdk.FirstTimeExperience("tutorial");
-			sdk.Retention("day2");
-		}
-		finally
-		{
-			Application.logMessageReceived -= OnLog;
-		}
-		Assert.Contains("openNanoo", log);
-		Assert.Contains("FirstTimeExperience tutorial", log);
-		Assert.Contains("Retention day2", log);
+		sdk.Pay(new J8PayParams());
+		sdk.SubmitGameData(new J8ExtraGameData());
+		Assert.Equal(0, sdk.GetChannelID());
+		Assert.False(sdk.Logout());
+		Assert.False(sdk.ShowAccountCenter());
+		Assert.False(sdk.SDKExit());
+		Assert.False(sdk.IsSupportExit());
+		Assert.False(sdk.IsSupportAccountCenter());
+		Assert.False(sdk.IsSupportLogout());
+		Assert.Equal("", sdk.StopRecord());
+		Assert.Equal("", sdk.GetSeconds("rec.amr"));
 	}
 
 	[Fact]

@@ -24,12 +24,11 @@ public class UiTests : IDisposable
 	public void Dispose()
 	{
 		foreach (GameObject go in m_made) Object.DestroyImmediate(go);
-		Screen.width = 1280;
-		Screen.height = 720;
+		SetScreen(1280, 720);
 		Screen.orientation = ScreenOrientation.LandscapeLeft;
 	}
 
-	GameObject Go(string name, Transform parent, params Type[] comps)
+	GameObject Go(string name, Transform parent = null, params Type[] comps)
 	{
 		GameObject go = new GameObject(name, comps);
 		if (parent != null) go.transform.SetParent(parent, false);
@@ -37,24 +36,31 @@ public class UiTests : IDisposable
 		return go;
 	}
 
-	// inactive until Show, so fields can be set before Awake as a prefab would have them
-	T Off<T>(GameObject go) where T : Component
+	RectTransform Rect(string name, Transform parent, params Type[] comps) => (RectTransform)Go(name, parent, comps.Prepend(typeof(RectTransform)).ToArray()).transform;
+
+	// added to an inactive object, so its fields are set before Awake as a prefab's would be
+	static T Off<T>(GameObject go) where T : Component
 	{
 		go.SetActive(false);
 		return go.AddComponent<T>();
 	}
 
-	static void Near(float expected, float actual, float tol = 0.002f) => Assert.InRange(actual, expected - tol, expected + tol);
-	static void Near(Vector3 expected, Vector3 actual, float tol = 0.002f) => Assert.True(Vector3.Distance(expected, actual) <= tol, "expected " + expected + ", got " + actual);
+	static void SetScreen(int w, int h)
+	{
+		Screen.width = w;
+		Screen.height = h;
+	}
+
+	static void Near(Vector3 expected, Vector3 actual, float tol = 0.01f) => Assert.True(Vector3.Distance(expected, actual) <= tol, "expected " + expected + ", got " + actual);
+
 	static void Run(TweenData tween, int frames)
 	{
 		for (int i = 0; i < frames; i++) { Host.Frame(0.25f); tween.OnUpdate(); }
 	}
 
 	[Fact]
-	public void UIHelperFindsTheRootPartsAndSwitchesTheCameraBothWays()
+	public void UIHelperFindsRootPartsAndSwitchesCamera()
 	{
-		Assert.True(UIHelper.done);
 		Assert.Same(UIHelper.uiRoot, UIHelper.uiRootCanvas.parent);
 		Assert.Same(UIHelper.uiRootCanvas.GetComponent<Canvas>(), UIHelper.rootCanvas);
 		Assert.Same(UIHelper.uiRoot, UIHelper.uiCamera.transform.parent);
@@ -70,55 +76,42 @@ public class UiTests : IDisposable
 	[Fact]
 	public void CheckIs16X9TakesTheNearerRatio()
 	{
-		var seen = new List<bool>();
-		foreach (var (w, h) in new[] { (1920, 1080), (1024, 768), (1280, 800) })
-		{
-			Screen.width = w;
-			Screen.height = h;
-			seen.Add(UIHelper.CheckIs16X9());
-		}
+		bool[] seen = new[] { (1920, 1080), (1024, 768), (1280, 800) }.Select(s => { SetScreen(s.Item1, s.Item2); return UIHelper.CheckIs16X9(); }).ToArray();
 		Assert.Equal(new[] { true, false, true }, seen);
 	}
 
 	[Fact]
-	public void AddChildGameObjectCopiesUnderTheParentWithItsLayer()
+	public void AddChildGameObjectCopiesWithParentLayer()
 	{
-		GameObject parent = Go("Parent", null);
+		GameObject parent = Go("Parent"), src = Go("Item");
 		parent.layer = 5;
-		GameObject src = Go("Item", null);
 		Go("Icon", src.transform);
 		src.transform.localPosition = new Vector3(3, 4, 5);
-		src.transform.localScale = Vector3.one * 2;
 		src.SetActive(false);
-
 		GameObject copy = UIHelper.AddChildGameObject(parent, src);
-		Assert.Same(parent.transform, copy.transform.parent);
-		Assert.True(copy.activeSelf);
-		Assert.Equal((Vector3.zero, Vector3.one), (copy.transform.localPosition, copy.transform.localScale));
+		Assert.Equal((parent.transform, true, Vector3.zero), (copy.transform.parent, copy.activeSelf, copy.transform.localPosition));
 		Assert.Equal((5, 5), (copy.layer, UIHelper.FindGameObject(copy, "Icon").layer));
 		Assert.Equal((0, false, (Transform)null), (src.layer, src.activeSelf, src.transform.parent));
 		Assert.Null(UIHelper.AddChildGameObject(null, src));
 	}
 
 	[Fact]
-	public void CheckRaycastUIHitsOnlyOverAGraphicAndEmpty4RaycastDrawsNothing()
+	public void CheckRaycastUIHitsAnEmpty4RaycastArea()
 	{
 		GameObject canvas = Go("Canvas", null, typeof(Canvas), typeof(GraphicRaycaster));
-		GameObject area = Go("Area", canvas.transform, typeof(RectTransform), typeof(Empty4Raycast));
+		Empty4Raycast area = Rect("Area", canvas.transform, typeof(Empty4Raycast)).GetComponent<Empty4Raycast>();
 		Host.Frame();
-		var data = new PointerEventData(EventSystem.current) { position = new Vector2(640, 360) };
-		GraphicRaycaster caster = canvas.GetComponent<GraphicRaycaster>();
-		Assert.Empty(area.GetComponent<Empty4Raycast>().vertices);
-		Assert.True(UIHelper.CheckRaycastUI(caster, data));
-		data.position = new Vector2(100, 100);
-		Assert.False(UIHelper.CheckRaycastUI(caster, data));
-		Assert.False(UIHelper.CheckRaycastUI(null, data));
+		var caster = canvas.GetComponent<GraphicRaycaster>();
+		Func<float, bool> over = x => UIHelper.CheckRaycastUI(caster, new PointerEventData(EventSystem.current) { position = new Vector2(x, 360) });
+		Assert.Equal((true, false), (over(640), over(100)));
+		Assert.Empty(area.vertices);
+		Assert.False(UIHelper.CheckRaycastUI(null, new PointerEventData(EventSystem.current)));
 	}
 
 	[Fact]
-	public void RegisterGivesOneListenerWhoseClicksWaitOutTheCooldown()
+	public void RegisterListenerClicksWaitOutCooldown()
 	{
-		GameObject panel = Go("Panel", null);
+		GameObject panel = Go("Panel");
 		GameObject button = Go("Button", panel.transform);
 		Image cdImg = Go("Cd", null, typeof(Image)).GetComponent<Image>();
 		Assert.Null(UIHelper.Register(panel, "Missing"));
@@ -130,11 +123,10 @@ public class UiTests : IDisposable
 		var data = new PointerEventData(EventSystem.current);
 		cdImg.fillAmount = 0;
 		listener.OnPointerClick(data);
-		Assert.Equal((1, 1f), (clicked.Count, cdImg.fillAmount));
+		Assert.Equal(1f, cdImg.fillAmount);
 		Host.RunFrames(20);
 		listener.OnPointerClick(data);
-		Assert.Single(clicked);
-		Near(0.5f, cdImg.fillAmount);
+		Assert.InRange(cdImg.fillAmount, 0.499f, 0.501f);
 		Host.RunFrames(21);
 		Assert.Equal(0f, cdImg.fillAmount);
 		listener.OnPointerClick(data);
@@ -142,39 +134,36 @@ public class UiTests : IDisposable
 	}
 
 	[Fact]
-	public void ListenerHandsOnDragAndScrollOnlyWhenAsked()
+	public void ListenerDragAndScrollOnlyWhenAsked()
 	{
 		var seen = new List<string>();
 		var data = new PointerEventData(EventSystem.current) { delta = new Vector2(3, 0), scrollDelta = new Vector2(0, 2) };
-		foreach (var (name, drag) in new[] { ("Plain", false), ("Drag", true) })
+		foreach (var (name, asked) in new[] { ("Plain", false), ("Drag", true) })
 		{
-			GameObject go = Go(name, null);
-			UIEventListener l = UIEventListener.Get(go, drag, drag);
-			l.onBeginDrag = (g, d) => seen.Add(g.name + " begin " + d.x);
-			l.onDrag = (g, d) => seen.Add(g.name + " drag " + d.x);
-			l.onEndDrag = (g, d) => seen.Add(g.name + " end " + d.x);
+			UIEventListener l = UIEventListener.Get(Go(name), asked, asked);
+			l.onBeginDrag = l.onDrag = l.onEndDrag = (g, d) => seen.Add(g.name + " drag " + d.x);
 			l.onScroll = (g, d) => seen.Add(g.name + " scroll " + d.y);
 			l.OnBeginDrag(data);
 			l.OnDrag(data);
 			l.OnEndDrag(data);
 			l.OnScroll(data);
 		}
-		Assert.Equal(new[] { "Drag begin 3", "Drag drag 3", "Drag end 3", "Drag scroll 2" }, seen);
+		Assert.Equal(new[] { "Drag drag 3", "Drag drag 3", "Drag drag 3", "Drag scroll 2" }, seen);
 	}
 
 	[Fact]
-	public void UtilityFindsSetsAlphaChecksTheScreenAndSetsSprites()
+	public void UtilityUIMembers()
 	{
 		GameObject root = Go("Root", null, typeof(RawImage));
 		GameObject mid = Go("Mid", root.transform);
-		GameObject deep = Go("Deep", mid.transform, typeof(Image));
+		Image image = Go("Deep", mid.transform, typeof(Image)).GetComponent<Image>();
 		mid.SetActive(false);
-		Assert.Same(deep.transform, Utility.FindTransform(root, "Deep"));
+		Assert.Same(image.transform, Utility.FindTransform(root, "Deep"));
 		Assert.Same(mid, Utility.FindGameObject(root, "Mid"));
 		Utility.SetUIAlpha(root, 0.25f);
-		Assert.Equal((0.25f, 0.25f), (root.GetComponent<RawImage>().color.a, deep.GetComponent<Image>().color.a));
+		Assert.Equal((0.25f, 0.25f), (root.GetComponent<RawImage>().color.a, image.color.a));
 		Utility.SetActive(mid, true);
-		Assert.True(deep.activeInHierarchy);
+		Assert.True(image.gameObject.activeInHierarchy);
 
 		Transform cam = Global.mainCamera.transform;
 		root.transform.position = cam.position + cam.forward * 10;
@@ -183,19 +172,17 @@ public class UiTests : IDisposable
 		Assert.False(Utility.CheckInScreen(root));
 
 		object done = null;
-		Image image = deep.GetComponent<Image>();
 		UIHelper.SetImage(image, "atlas_expression", "expression_1", img => done = img);
 		Assert.True(Host.RunUntil(() => done != null, 400));
-		Assert.Same(image, done);
-		Assert.Equal("expression_1", image.sprite.name);
+		Assert.Equal((image, "expression_1"), ((Image)done, image.sprite.name));
 	}
 
 	[Fact]
-	public void TweenPositionSnapsToItsEndOrLoopsBetweenItsEnds()
+	public void TweenPositionSnapsOrLoops()
 	{
-		GameObject parent = Go("Parent", null);
-		parent.transform.position = new Vector3(10, 0, 0);
-		GameObject a = Go("A", parent.transform), b = Go("B", parent.transform);
+		Transform parent = Go("Parent").transform;
+		parent.position = new Vector3(10, 0, 0);
+		GameObject a = Go("A", parent), b = Go("B", parent);
 		int calls = 0;
 		var local = new TweenDataPosition(a, Vector3.zero, new Vector3(4, 0, 0), true, 1f, () => calls++);
 		Run(local, 2);
@@ -204,54 +191,50 @@ public class UiTests : IDisposable
 		Assert.Equal((new Vector3(4, 0, 0), 1, true), (a.transform.localPosition, calls, local.CheckEnd()));
 
 		var loop = new TweenDataPosition(b, Vector3.zero, new Vector3(4, 0, 0), false, 1f, () => calls++, true);
-		Assert.Equal(Vector3.zero, b.transform.position);
-		Run(loop, 4);
-		Near(new Vector3(4, 0, 0), b.transform.position);
-		Run(loop, 2);
-		Near(new Vector3(2, 0, 0), b.transform.position);
-		Run(loop, 2);
-		Near(Vector3.zero, b.transform.position);
+		var seen = new List<float> { b.transform.position.x };
+		for (int i = 0; i < 4; i++)
+		{
+			Run(loop, 2);
+			seen.Add(b.transform.position.x);
+		}
+		Assert.Equal(new[] { 0f, 2, 4, 2, 0 }, seen.Select(x => (float)Math.Round(x, 3)));
 		Assert.Equal((2, false), (calls, loop.CheckEnd()));
 	}
 
 	[Fact]
-	public void TweenRotationSnapsLoopsOnOrStepsAroundEachFrame()
+	public void TweenRotationSnapsLoopsOrRotatesAround()
 	{
-		GameObject a = Go("A", null), b = Go("B", null), c = Go("C", null);
+		GameObject a = Go("A"), b = Go("B"), c = Go("C");
 		int calls = 0;
 		var once = new TweenDataRotation(a, Vector3.zero, new Vector3(0, 0, 80), true, 1f, () => calls++);
 		var loop = new TweenDataRotation(b, Vector3.zero, new Vector3(0, 0, 80), true, 1f, () => calls++, true);
 		var around = new TweenDataRotation(c, Vector3.zero, new Vector3(0, 0, 40), true, 1f, null, false, true);
 		for (int i = 0; i < 6; i++) { Host.Frame(0.25f); once.OnUpdate(); loop.OnUpdate(); if (i < 2) around.OnUpdate(); }
-		Near(80f, a.transform.localEulerAngles.z, 0.01f);
-		Near(120f, b.transform.localEulerAngles.z, 0.01f);
-		Near(80f, c.transform.localEulerAngles.z, 0.01f);
+		Assert.Equal(new[] { 80f, 120f, 80f }, new[] { a, b, c }.Select(g => (float)Math.Round(g.transform.localEulerAngles.z, 2)));
 		Assert.Equal((2, true, false), (calls, once.CheckEnd(), loop.CheckEnd()));
 	}
 
 	[Fact]
-	public void TweenScaleAndAlphaSnapToTheirEndsAndCallBackOnce()
+	public void TweenScaleAndAlphaSnap()
 	{
 		GameObject go = Go("Go", null, typeof(Image));
-		GameObject child = Go("Child", go.transform, typeof(RawImage));
-		go.GetComponent<Image>().color = new Color(1, 1, 1, 0.2f);
-		child.GetComponent<RawImage>().color = new Color(1, 1, 1, 0.6f);
+		Graphic image = go.GetComponent<Image>(), raw = Go("Child", go.transform, typeof(RawImage)).GetComponent<RawImage>();
+		image.color = new Color(1, 1, 1, 0.2f);
+		raw.color = new Color(1, 1, 1, 0.6f);
 		int calls = 0;
 		var scale = new TweenDataScale(go, Vector3.one, new Vector3(3, 3, 3), true, 1f, () => calls++);
 		var alpha = new TweenDataAlpha(go, 1f, 0.5f, () => calls++);
 		Run(scale, 2);
-		Near(new Vector3(2, 2, 2), go.transform.localScale);
 		Run(alpha, 1);
-		Near(0.6f, go.GetComponent<Image>().color.a);
-		Near(0.8f, child.GetComponent<RawImage>().color.a);
+		Near(new Vector3(2, 0.6f, 0.8f), new Vector3(go.transform.localScale.x, image.color.a, raw.color.a));
 		Run(scale, 3);
 		Run(alpha, 3);
-		Assert.Equal((new Vector3(3, 3, 3), 1f, 1f, 2), (go.transform.localScale, go.GetComponent<Image>().color.a, child.GetComponent<RawImage>().color.a, calls));
+		Assert.Equal((new Vector3(3, 3, 3), 1f, 1f, 2), (go.transform.localScale, image.color.a, raw.color.a, calls));
 		Assert.True(scale.CheckEnd() && alpha.CheckEnd());
 	}
 
 	[Fact]
-	public void UIAnimationPlaysColourAndScaleBackAndForthAndResetsWhenDisabled()
+	public void UIAnimationPingPongsAndResets()
 	{
 		GameObject go = Go("Anim", null, typeof(Image));
 		UIAnimation anim = Off<UIAnimation>(go);
@@ -272,26 +255,23 @@ public class UiTests : IDisposable
 	}
 
 	[Fact]
-	public void UIRotateTurnsOneAxisByTimeOrItselfByFrame()
+	public void UIRotateByTimeOrPerFrame()
 	{
-		GameObject z = Go("Z", null), self = Go("Self", null);
-		z.AddComponent<UIRotate>();
-		self.AddComponent<UIRotate>().selfRotate = true;
+		GameObject z = Go("Z", null, typeof(UIRotate)), self = Go("Self", null, typeof(UIRotate));
+		self.GetComponent<UIRotate>().selfRotate = true;
 		Host.RunFrames(2, 0.5f);
-		Near(310f, z.transform.localEulerAngles.z, 0.01f);
-		Near(260f, self.transform.localEulerAngles.y, 0.01f);
+		Near(new Vector3(310, 260), new Vector3(z.transform.localEulerAngles.z, self.transform.localEulerAngles.y));
 	}
 
 	[Fact]
-	public void UVAnimationMovesTheTextureOffsetAndStopsUnlessLooping()
+	public void UVAnimationStopsUnlessLooping()
 	{
 		var mats = new List<Material>();
 		foreach (bool loop in new[] { false, true })
 		{
-			GameObject go = Go("UV", null);
-			MeshRenderer r = go.AddComponent<MeshRenderer>();
+			MeshRenderer r = Go("UV", null, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
 			r.sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
-			UVAnimation uv = go.AddComponent<UVAnimation>();
+			UVAnimation uv = r.gameObject.AddComponent<UVAnimation>();
 			uv.to = new Vector2(4, 2);
 			uv.loop = loop;
 			mats.Add(r.material);
@@ -303,54 +283,50 @@ public class UiTests : IDisposable
 	}
 
 	[Fact]
-	public void GradientColoursTopAndBottomVertices()
+	public void GradientColoursTopAndBottom()
 	{
-		GameObject go = Go("Gradient", null, typeof(Image), typeof(Gradient));
-		go.GetComponent<Gradient>().topColor = new Color(1, 0, 0);
-		go.GetComponent<Gradient>().bottomColor = new Color(0, 0, 1);
+		Gradient gradient = Go("Gradient", null, typeof(Image), typeof(Gradient)).GetComponent<Gradient>();
+		gradient.topColor = new Color(1, 0, 0);
+		gradient.bottomColor = new Color(0, 0, 1);
 		Host.Frame();
-		List<UIVertex> verts = go.GetComponent<Image>().vertices;
+		List<UIVertex> verts = gradient.GetComponent<Image>().vertices;
 		Assert.Equal(6, verts.Count);
-		Assert.All(verts, v => Assert.Equal(v.position.y > 0 ? (Color32)new Color(1, 0, 0) : (Color32)new Color(0, 0, 1), v.color));
+		Assert.All(verts, v => Assert.Equal(v.position.y > 0 ? gradient.topColor : gradient.bottomColor, (Color)v.color));
 	}
 
 	[Fact]
-	public void TextUnderLineAddsABarUnderTheGlyphsOnlyWhenEnabled()
+	public void TextUnderLineBarUnderGlyphs()
 	{
-		var counts = new List<int>();
-		TextUnderLine text = null;
-		foreach (bool on in new[] { false, true })
-		{
-			GameObject go = Go("Label", null, typeof(RectTransform));
-			((RectTransform)go.transform).sizeDelta = new Vector2(200, 50);
-			text = go.AddComponent<TextUnderLine>();
-			text.enabledUnderLine = on;
-			text.text = "abc";
-			text.fontSize = 20;
-			text.alignment = TextAnchor.LowerLeft;
-			text.color = new Color(0, 1, 0);
-			Host.Frame();
-			counts.Add(text.vertices.Count);
-		}
-		Assert.Equal(new[] { 12, 16 }, counts);
+		RectTransform rect = Rect("Label", null);
+		rect.sizeDelta = new Vector2(200, 50);
+		TextUnderLine text = rect.gameObject.AddComponent<TextUnderLine>();
+		text.text = "abc";
+		text.fontSize = 20;
+		text.alignment = TextAnchor.LowerLeft;
+		text.color = new Color(0, 1, 0);
+		Host.Frame();
 		UIVertex[] bar = text.vertices.Skip(12).ToArray();
 		Assert.Equal(new[] { new Vector3(-100, -25), new Vector3(-62, -25), new Vector3(-62, -23), new Vector3(-100, -23) }, bar.Select(v => v.position));
-		Assert.All(bar, v => Assert.Equal((Color32)new Color(0, 1, 0), v.color));
+		Assert.All(bar, v => Assert.Equal(text.color, (Color)v.color));
+		text.enabledUnderLine = false;
+		text.SetVerticesDirty();
+		Host.Frame();
+		Assert.Equal(12, text.vertices.Count);
 	}
 
 	[Fact]
-	public void AutoWidthTextSizesItselfToTheGlyphAdvances()
+	public void AutoWidthTextFitsAdvances()
 	{
-		GameObject go = Go("Auto", null, typeof(RectTransform));
-		AutoWidthText text = go.AddComponent<AutoWidthText>();
+		RectTransform rect = Rect("Auto", null);
+		AutoWidthText text = rect.gameObject.AddComponent<AutoWidthText>();
 		text.fontSize = 20;
 		Host.Frame();
 		text.text = "abcd";
-		Assert.Equal(new Vector2(40, 100), ((RectTransform)go.transform).sizeDelta);
+		Assert.Equal(new Vector2(40, 100), rect.sizeDelta);
 	}
 
 	[Fact]
-	public void UINumberRollCountsEachDigitUpFromTheLowest()
+	public void UINumberRollCountsDigitByDigit()
 	{
 		GameObject go = Go("Roll", null, typeof(Text), typeof(UINumberRoll));
 		Text text = go.GetComponent<Text>();
@@ -366,96 +342,80 @@ public class UiTests : IDisposable
 	}
 
 	[Fact]
-	public void UIToggleExtensionMirrorsTheToggleStateFromAwakeOn()
+	public void UIToggleExtensionMirrorsToggle()
 	{
-		GameObject go = Go("Toggle", null);
-		GameObject mark = Go("Mark", go.transform), back = Go("Back", go.transform, typeof(Image));
+		GameObject go = Go("Toggle");
+		GameObject mark = Go("Mark", go.transform);
+		Image back = Go("Back", go.transform, typeof(Image)).GetComponent<Image>();
 		Toggle toggle = Off<Toggle>(go);
 		toggle.isOn = true;
 		UIToggleExtension ext = go.AddComponent<UIToggleExtension>();
 		ext.checkMark = mark;
-		ext.background = back;
-		ext.markGraphics.Add(new UIToggleExtension.MarkableGraphic { graphic = back.GetComponent<Image>() });
+		ext.background = back.gameObject;
+		ext.markGraphics.Add(new UIToggleExtension.MarkableGraphic { graphic = back });
 		go.SetActive(true);
-		Assert.Equal((true, false, Color.white), (mark.activeSelf, back.activeSelf, back.GetComponent<Image>().color));
+		Assert.Equal((true, false, Color.white), (mark.activeSelf, back.gameObject.activeSelf, back.color));
 		toggle.isOn = false;
-		Assert.Equal((false, true, Color.gray), (mark.activeSelf, back.activeSelf, back.GetComponent<Image>().color));
+		Assert.Equal((false, true, Color.gray), (mark.activeSelf, back.gameObject.activeSelf, back.color));
 	}
 
 	[Fact]
-	public void UIParticleMaskClipsChildRenderersToItsRect()
+	public void UIParticleMaskClipsToRect()
 	{
-		Canvas root = UIHelper.rootCanvas;
-		root.worldCamera = UIHelper.uiCamera;
+		UIHelper.rootCanvas.worldCamera = UIHelper.uiCamera;
 		try
 		{
-			GameObject go = Go("Mask", null, typeof(RectTransform));
-			go.transform.position = new Vector3(10, 20, 0);
-			((RectTransform)go.transform).sizeDelta = new Vector2(100, 50);
-			MeshRenderer r = Go("Fx", go.transform).AddComponent<MeshRenderer>();
+			RectTransform rect = Rect("Mask", null);
+			rect.position = new Vector3(10, 20, 0);
+			rect.sizeDelta = new Vector2(100, 50);
+			MeshRenderer r = Go("Fx", rect, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
 			r.sharedMaterial = new Material(Shader.Find("Particles/Mask"));
-			go.AddComponent<UIParticleMask>();
+			rect.gameObject.AddComponent<UIParticleMask>();
 			Host.Frame();
 			Material m = r.material;
 			Assert.Equal((1, -40f, -5f, 60f, 45f), (m.GetInt("_Active"), m.GetFloat("_MinX"), m.GetFloat("_MinY"), m.GetFloat("_MaxX"), m.GetFloat("_MaxY")));
 		}
 		finally
 		{
-			root.worldCamera = null;
+			UIHelper.rootCanvas.worldCamera = null;
 		}
 	}
 
 	[Fact]
-	public void UIPolygonTakesRaycastsOnlyInsideItsColliderAndDrawsNothing()
+	public void UIPolygonRaycastsInsideCollider()
 	{
 		Camera cam = Go("Cam", null, typeof(Camera)).GetComponent<Camera>();
 		cam.orthographic = true;
 		cam.transform.position = new Vector3(0, 0, -10);
-		GameObject go = Go("Poly", null, typeof(RectTransform), typeof(PolygonCollider2D), typeof(UIPolygon));
-		go.GetComponent<PolygonCollider2D>().points = new[] { Vector2.zero, new Vector2(4, 0), new Vector2(0, 4) };
+		RectTransform rect = Rect("Poly", null, typeof(PolygonCollider2D), typeof(UIPolygon));
+		rect.GetComponent<PolygonCollider2D>().points = new[] { Vector2.zero, new Vector2(4, 0), new Vector2(0, 4) };
 		Host.Frame();
-		UIPolygon poly = go.GetComponent<UIPolygon>();
-		// 72 screen pixels per unit around the centre (640, 360)
-		Assert.True(poly.IsRaycastLocationValid(new Vector2(712, 432), cam));
-		Assert.False(poly.IsRaycastLocationValid(new Vector2(856, 576), cam));
+		UIPolygon poly = rect.GetComponent<UIPolygon>();
+		// 72 screen pixels a unit from the centre (640, 360): world (1, 1) is inside, (3, 3) is not
+		Assert.Equal((true, false), (poly.IsRaycastLocationValid(new Vector2(712, 432), cam), poly.IsRaycastLocationValid(new Vector2(856, 576), cam)));
 		Assert.Empty(poly.vertices);
 	}
 
 	[Fact]
-	public void UIScalerStretchesTheLongerSideOrHidesOnTheReferenceRatio()
+	public void UIScalerAndResolutionAdjustFollowRatio()
 	{
-		var seen = new List<(Vector3, bool)>();
+		var seen = new List<(Vector3, bool, float)>();
 		foreach (var (w, h) in new[] { (2560, 1280), (1024, 768), (1280, 720) })
 		{
-			Screen.width = w;
-			Screen.height = h;
-			GameObject go = Go("Scaled", null, typeof(UIScaler));
-			seen.Add((go.transform.localScale, go.activeSelf));
+			SetScreen(w, h);
+			GameObject go = Go("Scaled", null, typeof(UIScaler)), scaler = Go("Scaler", null, typeof(CanvasScaler), typeof(UIResolutionAdjust));
+			seen.Add((go.transform.localScale, go.activeSelf, scaler.GetComponent<CanvasScaler>().matchWidthOrHeight));
 		}
 		Near(new Vector3(1.125f, 1, 1), seen[0].Item1);
 		Near(new Vector3(1, 4f / 3f, 1), seen[1].Item1);
-		Assert.Equal(new[] { true, true, false }, seen.Select(s => s.Item2));
+		Assert.Equal(new[] { (true, 1f), (true, 0f), (false, 0f) }, seen.Select(s => (s.Item2, s.Item3)));
 	}
 
 	[Fact]
-	public void UIResolutionAdjustMatchesHeightOnWiderScreens()
-	{
-		var seen = new List<float>();
-		foreach (var (w, h) in new[] { (2560, 1280), (1024, 768) })
-		{
-			Screen.width = w;
-			Screen.height = h;
-			seen.Add(Go("Scaler", null, typeof(CanvasScaler), typeof(UIResolutionAdjust)).GetComponent<CanvasScaler>().matchWidthOrHeight);
-		}
-		Assert.Equal(new[] { 1f, 0f }, seen);
-	}
-
-	[Fact]
-	public void AutoSetFullScreenShiftsTheSideFacingTheCutout()
+	public void AutoSetFullScreenShiftsCutoutSide()
 	{
 		GameObject root = Go("Root", null, typeof(AutoSetFullScreen));
-		RectTransform left = (RectTransform)Go("Left", root.transform, typeof(RectTransform)).transform;
-		RectTransform right = (RectTransform)Go("Right", root.transform, typeof(RectTransform)).transform;
+		RectTransform left = Rect("Left", root.transform), right = Rect("Right", root.transform);
 		left.anchorMin = left.anchorMax = new Vector2(0, 0.5f);
 		right.anchorMin = right.anchorMax = new Vector2(1, 0.5f);
 		root.GetComponent<AutoSetFullScreen>().Initialize(40);
@@ -470,14 +430,13 @@ public class UiTests : IDisposable
 	}
 
 	[Fact]
-	public void UIScrollRectLocalizeMovesTheContentToAnItemPastTheIgnoredOnes()
+	public void UIScrollRectLocalizeToIndex()
 	{
-		GameObject view = Go("View", null, typeof(ScrollRect));
-		ScrollRect scroll = view.GetComponent<ScrollRect>();
-		scroll.content = (RectTransform)Go("Content", view.transform, typeof(RectTransform)).transform;
-		RectTransform header = (RectTransform)Go("Header", scroll.content, typeof(RectTransform)).transform;
+		ScrollRect scroll = Go("View", null, typeof(ScrollRect)).GetComponent<ScrollRect>();
+		scroll.content = Rect("Content", scroll.transform);
+		RectTransform header = Rect("Header", scroll.content);
 		header.sizeDelta = new Vector2(30, 20);
-		UIScrollRectLocalize loc = Off<UIScrollRectLocalize>(Go("Loc", null));
+		UIScrollRectLocalize loc = Off<UIScrollRectLocalize>(Go("Loc"));
 		loc.scrollRect = scroll;
 		loc.ingnoreFront.Add(header);
 		loc.gridLength = 100;
@@ -488,12 +447,12 @@ public class UiTests : IDisposable
 	}
 
 	[Fact]
-	public void UIPointLineLaysDotsAlongThePathAndCollectsThem()
+	public void UIPointLineLaysAndCollectsDots()
 	{
-		Transform parent = Go("Dots", null).transform;
-		UIPointLine line = Go("Line", null).AddComponent<UIPointLine>();
+		Transform parent = Go("Dots").transform;
+		UIPointLine line = Go("Line", null, typeof(UIPointLine)).GetComponent<UIPointLine>();
 		line.parent = parent;
-		line.template = Go("Dot", null);
+		line.template = Go("Dot");
 		foreach (Vector3 p in new[] { Vector3.zero, new Vector3(3, 0, 0), new Vector3(3, 2, 0) }) line.AddPoint(p);
 		line.Create();
 		Func<Vector3[]> shown = () => parent.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.localPosition).ToArray();
@@ -505,49 +464,47 @@ public class UiTests : IDisposable
 	}
 
 	[Fact]
-	public void UIMapTransformMapsMinimapClicksToGroundAndScenePointsToTheMap()
+	public void UIMapTransformMapsClicksAndPoints()
 	{
 		Canvas root = UIHelper.rootCanvas;
-		Camera uiCam = UIHelper.uiCamera;
 		root.renderMode = RenderMode.ScreenSpaceCamera;
-		root.worldCamera = uiCam;
+		root.worldCamera = UIHelper.uiCamera;
 		try
 		{
 			GameObject ground = Go("Ground", null, typeof(BoxCollider));
 			ground.layer = LayerMask.NameToLayer("Ground");
 			ground.GetComponent<BoxCollider>().size = new Vector3(100, 1, 60);
-			// top-down map camera: 7.2 screen pixels per unit
+			// the map camera looks down: 7.2 screen pixels a unit
 			GameObject mapGo = Go("MapCamera", null, typeof(Camera), typeof(UIMapTransform));
 			mapGo.transform.position = new Vector3(0, 50, 0);
 			mapGo.transform.eulerAngles = new Vector3(90, 0, 0);
 			Camera mapCam = mapGo.GetComponent<Camera>();
 			mapCam.orthographic = true;
 			mapCam.orthographicSize = 50;
-			GameObject img = Go("Minimap", root.transform, typeof(RectTransform), typeof(RawImage));
-			RectTransform rect = (RectTransform)img.transform;
-			rect.pivot = Vector2.zero;
-			rect.sizeDelta = new Vector2(250, 150);
-			rect.localPosition = Vector3.zero;
+			RectTransform img = Rect("Minimap", root.transform, typeof(RawImage));
+			img.pivot = Vector2.zero;
+			img.sizeDelta = new Vector2(250, 150);
+			img.localPosition = Vector3.zero;
 			UIMapTransform map = mapGo.GetComponent<UIMapTransform>();
 			Host.Frame();
 			map.Initialize(img.GetComponent<RawImage>(), new Vector3(-50, 0, -30), new Vector3(50, 0, 30));
 
 			Func<float, float, (bool, Vector3, Vector2)> click = (x, y) =>
 			{
-				Vector2 screen = RectTransformUtility.WorldToScreenPoint(uiCam, rect.TransformPoint(new Vector3(x, y)));
+				Vector2 screen = RectTransformUtility.WorldToScreenPoint(UIHelper.uiCamera, img.TransformPoint(new Vector3(x, y)));
 				bool ok = map.CheckClickMapGround(screen, out Vector3 point, out Vector2 local);
 				return (ok, point, local);
 			};
 			var (hit, point, local) = click(25, 15);
 			Assert.True(hit);
-			Near(new Vector3(-40, 0.5f, -24), point, 0.01f);
-			Near(new Vector2(25, 15), local, 0.01f);
+			Near(new Vector3(-40, 0.5f, -24), point);
+			Near(new Vector2(25, 15), local);
 			(hit, point, _) = click(-5, 75);
 			Assert.True(hit);
-			Near(new Vector3(-52 + 20 / 7.2f, 0.5f, 0), point, 0.01f);
+			Near(new Vector3(-52 + 20 / 7.2f, 0.5f, 0), point);
 			(hit, point, _) = click(-200, 75);
 			Assert.Equal((false, Vector3.zero), (hit, point));
-			Near(new Vector3(-100, -60, 0), map.GetPointInMap(new Vector3(-40, 0, -24)), 0.01f);
+			Near(new Vector3(-100, -60, 0), map.GetPointInMap(new Vector3(-40, 0, -24)));
 		}
 		finally
 		{

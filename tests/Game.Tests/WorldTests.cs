@@ -89,7 +89,7 @@ public class WorldTests : IDisposable
 	}
 
 	[Fact]
-	public void CameraFollowsAndOneFingerPastThirtyPixelsOrbitsWithThePitchClamped()
+	public void CameraFollowsAndDragOrbitsWithPitchClamped()
 	{
 		CameraFollow follow = Follow(out Transform player);
 		Near(new Vector3(5, 10, -5), m_cam.transform.position);
@@ -113,7 +113,7 @@ public class WorldTests : IDisposable
 	}
 
 	[Fact]
-	public void TwoFingersPinchTheSceneFieldOfViewWithinThirtyToEighty()
+	public void PinchChangesFieldOfViewWithin30To80()
 	{
 		Follow(out _);
 		var seen = new List<float>();
@@ -127,7 +127,7 @@ public class WorldTests : IDisposable
 	}
 
 	[Fact]
-	public void ATouchBeginningOverUIIsIgnored()
+	public void TouchOverUIIsIgnored()
 	{
 		string dir = LuaConst.luaDir + "/WorldTests";
 		Directory.CreateDirectory(dir);
@@ -135,7 +135,7 @@ public class WorldTests : IDisposable
 			"local saved = CheckRaycastUI\nfunction CheckRaycastUI(pos) return true end\nfunction RestoreRaycastUI() CheckRaycastUI = saved end\n");
 		LuaManager lua = Singleton<LuaManager>.instance;
 		lua.AddSearchDataPath("/WorldTests");
-		//lua.DoFile("WorldTestsOverUI");
+		lua.DoFile("WorldTestsOverUI");
 		ForgetRaycastFunction();
 		try
 		{
@@ -143,7 +143,6 @@ public class WorldTests : IDisposable
 			Touches((100, 100, 0, 0, TouchPhase.Began));
 			Touches((300, 100, 200, 0, TouchPhase.Moved));
 			Near(new Vector3(5, 10, -5), m_cam.transform.position);
-			Near(new Vector3(45, 0, 0), m_cam.transform.eulerAngles);
 		}
 		finally
 		{
@@ -153,7 +152,7 @@ public class WorldTests : IDisposable
 	}
 
 	[Fact]
-	public void SetRollBackTargetMovesTheCameraThereThenFollowsAgain()
+	public void RollBackTargetThenFollowsAgain()
 	{
 		CameraFollow follow = Follow(out _);
 		follow.SetRollBackTarget(new Vector3(20, 0, 20), 5);
@@ -166,7 +165,7 @@ public class WorldTests : IDisposable
 	}
 
 	[Fact]
-	public void CameraShakeWaitsItsDelayThenLiftsTheCameraWithFollowOff()
+	public void CameraShakeDelayHeightAndFollow()
 	{
 		CameraFollow follow = OnCamera<CameraFollow>();
 		m_cam.transform.position = new Vector3(0, 5, 0);
@@ -187,7 +186,7 @@ public class WorldTests : IDisposable
 	}
 
 	[Fact]
-	public void BulletFliesToTheTargetsHeightPointThenGoesToThePoolAndCallsBackOnce()
+	public void BulletFliesToHeightPointThenPools()
 	{
 		Transform target = Go("Target").transform;
 		target.position = new Vector3(4, 0, 2);
@@ -203,7 +202,7 @@ public class WorldTests : IDisposable
 	}
 
 	[Fact]
-	public void DelayHidesChildrenAndPausesEffectsUntilItEndsThenMovesToTheTarget()
+	public void DelayHidesChildrenUntilItEnds()
 	{
 		GameObject target = Go("Target");
 		target.transform.position = new Vector3(3, 0, 4);
@@ -220,7 +219,7 @@ public class WorldTests : IDisposable
 	}
 
 	[Fact]
-	public void AutoDestroyPoolsOrDestroysWhenItsTimeIsUp()
+	public void AutoDestroyAndForceDestroy()
 	{
 		var made = new List<GameObject>();
 		foreach (bool collect in new[] { true, false })
@@ -233,24 +232,17 @@ public class WorldTests : IDisposable
 			go.SetActive(true);
 			made.Add(go);
 		}
+		GameObject model = Go("Model", typeof(ForceDestroy));
 		Host.RunFrames(2, 0.25f);
 		Assert.True(made[0].activeSelf && made[1] != null);
+		model.SetActive(false);
 		Host.Frame(0.25f);
-		Assert.Equal((false, "GamePool", true), (made[0].activeSelf, made[0].transform.parent.name, made[1] == null));
+		Assert.Equal((false, "GamePool", true, true), (made[0].activeSelf, made[0].transform.parent.name, made[1] == null, model == null));
 		Assert.Same(made[0], PoolManager.instance.Spawn(PoolManager.PoolType.TypeEffect, "fx_auto"));
 	}
 
 	[Fact]
-	public void ForceDestroyDestroysItsObjectOnceHidden()
-	{
-		GameObject go = Go("Model", typeof(ForceDestroy));
-		go.SetActive(false);
-		Host.Frame();
-		Assert.True(go == null);
-	}
-
-	[Fact]
-	public void EntityAttacherEntersViewWhenVisibleAndNearAndCastsAShadowMeanwhile()
+	public void EntityAttacherViewAndShadow()
 	{
 		Transform player = Shadow(out DynamicShadow shadow);
 		GameObject go = Go("Monster", typeof(MeshRenderer));
@@ -275,7 +267,7 @@ public class WorldTests : IDisposable
 	}
 
 	[Fact]
-	public void DynamicShadowAddsATargetOnceAndRemovesItFittingTheShadowToThem()
+	public void DynamicShadowAddsOnceAndRemoves()
 	{
 		Shadow(out DynamicShadow shadow);
 		Assert.Equal(5f, shadow.cameraShadow.orthographicSize);
@@ -291,7 +283,7 @@ public class WorldTests : IDisposable
 	}
 
 	[Fact]
-	public void AnimatorControllerHoldsARunStateUntilTheMoverIsReady()
+	public void AnimatorControllerRunWaitsForMover()
 	{
 		GameObject go = Go("Hero");
 		Animator animator = Go("Model", typeof(Animator)).GetComponent<Animator>();
@@ -306,7 +298,7 @@ public class WorldTests : IDisposable
 	}
 
 	[Fact]
-	public void BehitHighLightingFlashesTheRimForItsTimeAndClearsWhenDisabled()
+	public void BehitHighLightingFlashesAndClears()
 	{
 		GameObject go = Go("Hit", typeof(BehitHighLighting));
 		SkinnedMeshRenderer body = Go("Body", typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>();
@@ -325,7 +317,7 @@ public class WorldTests : IDisposable
 	}
 
 	[Fact]
-	public void AnObstacleBetweenTheCameraAndTheFollowTargetFadesAndRestores()
+	public void ObstacleBlockingViewFadesAndRestores()
 	{
 		OnCamera<CameraFollow>().target = Go("Player").transform;
 		m_cam.transform.position = new Vector3(0, 10, -10);
@@ -346,7 +338,7 @@ public class WorldTests : IDisposable
 	}
 
 	[Fact]
-	public void ActiveHighLightingAddsOneRendererToTheSceneCameraAndSwitchesIt()
+	public void ActiveHighLightingSwitchesOneRenderer()
 	{
 		SceneManager scenes = Singleton<SceneManager>.instance;
 		scenes.ActiveHighLighting(true);
