@@ -68,6 +68,7 @@ PACKAGE = {
     'scenes/resnormal_12/emptyscene/emptyscene.bundle': (0, bundle(scenes=['EmptyScene'])),
     'uis/atlas/atlas_expression': (0, bundle({'name': 'expression_1', 'type': 'Sprite'})),
     'uis/prefabs/common': (0, bundle(prefab('common', node('Title')))),
+    'uis/icons/icon_1': (0, bundle({'name': 'icon_1', 'type': 'Texture2D', 'width': 64, 'height': 64})),
 }
 CDN_ONLY = {  # base files (type 0) come with the update, types above 0 later in the background
     '': (0, manifest(dict(DEPS, **{'uis/prefabs/notice': ['uis/atlas/atlas_expression']}))),

@@ -175,6 +175,10 @@ public class UiTests : IDisposable
 		UIHelper.SetImage(image, "atlas_expression", "expression_1", img => done = img);
 		Assert.True(Host.RunUntil(() => done != null, 400));
 		Assert.Equal((image, "expression_1"), ((Image)done, image.sprite.name));
+		RawImage icon = root.GetComponent<RawImage>();
+		UIHelper.SetIcon(icon, "icon_1", img => done = img);
+		Assert.True(Host.RunUntil(() => done == icon, 400));
+		Assert.Equal(64, icon.texture.width);
 	}
 
 	[Fact]
