@@ -6,7 +6,7 @@ using System.IO;
 using System.Threading;
 using UnityEngine;
 
-static class Program
+public static class Program
 {
 	static int Main(string[] args)
 	{
@@ -25,23 +25,13 @@ static class Program
 			else frames = int.Parse(args[i]);
 		}
 		Directory.CreateDirectory(persistent);
-		Application.dataPath = data;
-		Application.streamingAssetsPath = Path.Combine(data, "StreamingAssets");
-		Application.persistentDataPath = persistent;
-		Application.platform = RuntimePlatform.LinuxPlayer;
-		Screen.width = 1280;
-		Screen.height = 720;
+		SetPaths(data, persistent);
 		Host.Reset();
 
 		bool stop = false;
 		Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop = true; };
 
-		// The start scene: the main camera, the update screen and the object carrying Main.
-		GameObject camera = new GameObject("Main Camera");
-		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>();
-		new GameObject("UpdateCodeAndResources").AddComponent<UpdateCodeAndResources>();
-		new GameObject("Main").AddComponent<global::Main>();
+		BuildStartScene();
 
 		for (int frame = 0; frame < frames && !stop && !Application.quitRequested; frame++)
 		{
@@ -50,5 +40,25 @@ static class Program
 		}
 		Host.Quit();
 		return 0;
+	}
+
+	public static void SetPaths(string data, string persistent)
+	{
+		Application.dataPath = data;
+		Application.streamingAssetsPath = Path.Combine(data, "StreamingAssets");
+		Application.persistentDataPath = persistent;
+		Application.platform = RuntimePlatform.LinuxPlayer;
+		Screen.width = 1280;
+		Screen.height = 720;
+	}
+
+	// The start scene: the main camera, the update screen and the object carrying Main.
+	public static void BuildStartScene()
+	{
+		GameObject camera = new GameObject("Main Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		new GameObject("UpdateCodeAndResources").AddComponent<UpdateCodeAndResources>();
+		new GameObject("Main").AddComponent<global::Main>();
 	}
 }

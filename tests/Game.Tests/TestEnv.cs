@@ -66,16 +66,6 @@ public static class TestEnv
 		return dir;
 	}
 
-	public static void SetPaths(string dataDir, string persistentDir)
-	{
-		Application.dataPath = dataDir;
-		Application.streamingAssetsPath = Path.Combine(dataDir, "StreamingAssets");
-		Application.persistentDataPath = persistentDir;
-		Application.platform = RuntimePlatform.LinuxPlayer;
-		Screen.width = 1280;
-		Screen.height = 720;
-	}
-
 	/// <summary>
 	/// Starts the client in this process once, with both update flags off and no game server, and
 	/// runs frames until Lua's Main has run.
@@ -89,18 +79,9 @@ public static class TestEnv
 		ms_booted = true;
 		Application.logMessageReceived += (msg, stack, type) => { lock (ms_log) ms_log.Add(msg); };
 		Host.Reset();
-		SetPaths(DataDir("updateCode=false", "updateRes=false", "serverHost="), TempDir());
-		BuildStartScene();
+		Program.SetPaths(DataDir("updateCode=false", "updateRes=false", "serverHost="), TempDir());
+		Program.BuildStartScene();
 		Assert.True(Host.RunUntil(() => LuaReady()), "client did not start");
-	}
-
-	public static void BuildStartScene()
-	{
-		GameObject camera = new GameObject("Main Camera");
-		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>();
-		new GameObject("UpdateCodeAndResources").AddComponent<UpdateCodeAndResources>();
-		new GameObject("Main").AddComponent<Main>();
 	}
 
 	public static bool LuaReady()

@@ -1,11 +1,12 @@
 -- Lua entry of the client: Main and the functions LuaManager looks up. No game UI ships with
--- these scripts, so each one only leaves a line in the log; per-frame ones log their first call.
+-- these scripts, so each one only leaves a line in the log; per-frame ones log their first call
+-- and count their calls in ticks.
 
-local logged = {}
+ticks = {}
 
-local function logOnce(name)
-	if not logged[name] then
-		logged[name] = true
+local function tick(name)
+	ticks[name] = (ticks[name] or 0) + 1
+	if ticks[name] == 1 then
 		print("LuaMain " .. name .. " (first call)")
 	end
 end
@@ -27,15 +28,15 @@ function OnLevelWasLoaded(level)
 end
 
 function OnUpdate()
-	logOnce("OnUpdate")
+	tick("OnUpdate")
 end
 
 function OnLateUpdate()
-	logOnce("OnLateUpdate")
+	tick("OnLateUpdate")
 end
 
 function OnFixedUpdate()
-	logOnce("OnFixedUpdate")
+	tick("OnFixedUpdate")
 end
 
 function OnApplicationQuit()
