@@ -27,15 +27,14 @@ public class DownloadTests : IDisposable
 	{
 		TestEnv.Boot();
 		Directory.CreateDirectory(Path.Combine(m_dir, "res"));
-		int port = TestBundles.FreePort();
-		m_cdn = TestProcess.Start("python3", "-m", "http.server", port.ToString(), "--bind", "127.0.0.1", "--directory", m_dir);
+		string url;
+		m_cdn = TestProcess.Serve(m_dir, out url);
 		m_cdn.ErrorDataReceived += (s, e) =>
 		{
 			Match m = Regex.Match(e.Data ?? "", "\"GET /res/(-?\\d+)");
 			if (m.Success) lock (m_requests) m_requests.Add(m.Groups[1].Value);
 		};
-		TestProcess.WaitPort(port);
-		TestBundles.Settings("cdnUrl=http://127.0.0.1:" + port + "/");
+		TestBundles.Settings("cdnUrl=" + url);
 		Utility.SaveToLocal("ResUpdateType", "");
 		m_pack.LoadFinishUpdateType();
 	}
@@ -68,36 +67,11 @@ public class DownloadTests : IDisposable
 		return hash;
 	}
 
-	// the CDN list read as at a resource update, keeping the running game state
-	void Read(params long[] hashes)
-	{
-		MemoryStream list = new MemoryStream();
-		BinaryWriter bw = new BinaryWriter(list);
-		bw.Write(hashes.Length);
-		for (int i = 0; i < hashes.Length; i++)
-		{
-			bw.Write(i + 1);
-			bw.Write(hashes[i]);
-		}
-		Dictionary<int, IState> states = (Dictionary<int, IState>)typeof(StateMachine)
-			.GetField("m_map", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StateMachine.instance);
-		IState game = states[Setup.stateGame];
-		states.Remove(Setup.stateGame);
-		try
-		{
-			m_pack.ReadFiles(new BinaryReader(new MemoryStream(list.ToArray())), new Dictionary<int, long>(), true);
-		}
-		finally
-		{
-			states[Setup.stateGame] = game;
-		}
-	}
-
 	[Fact]
 	public void ByTypeFetchesCountsAndSavesTheTypeOnce()
 	{
 		long a = Add(1, 100), b = Add(1, 60), c = Add(2, 40);
-		Read(a, b, c);
+		TestEnv.ReadCdnList(a, b, c);
 		ResPackHelper.ResDownLoadType one = m_pack.downLoadTypes[1];
 		int files = m_update.finishSize, finish = m_pack.finish, downloading = m_update.donwLoadingSize;
 		List<object> done = new List<object>();
@@ -122,7 +96,7 @@ public class DownloadTests : IDisposable
 		// type 1's files gone and the list read anew: type 1 stays finished, all fetches type 2 only
 		File.Delete(Local(a));
 		File.Delete(Local(b));
-		Read(a, b, c);
+		TestEnv.ReadCdnList(a, b, c);
 		m_update.DownLoadResByType(1, t => done.Add(t), Setup.maxDownLoadSpeed);
 		Assert.Equal(downloading + 2, m_update.donwLoadingSize);
 		m_update.DownLoadResByAll(t => done.Add(t));
@@ -139,7 +113,7 @@ public class DownloadTests : IDisposable
 	public void LowerOrderFirstIgnoredSkippedAndSpeedLimited()
 	{
 		long slow = Add(3, 2048), a1 = Add(4, 50), a2 = Add(4, 50), b1 = Add(5, 50), b2 = Add(5, 50), ignored = Add(6, 50), rebound = Add(7, 50);
-		Read(slow, a1, a2, b1, b2, ignored, rebound);
+		TestEnv.ReadCdnList(slow, a1, a2, b1, b2, ignored, rebound);
 		List<object> done = new List<object>();
 		long slowMs = 0;
 		Stopwatch watch = Stopwatch.StartNew();

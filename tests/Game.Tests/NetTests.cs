@@ -29,7 +29,7 @@ public class NetTests
 	[Fact]
 	public void ConnectReceiveBackToLoginAndLoseTheServer()
 	{
-		int port = TestBundles.FreePort();
+		int port = TestProcess.FreePort();
 		Process server = StartServer(port);
 		try
 		{
@@ -107,7 +107,7 @@ public class NetTests
 	[Fact]
 	public void QuitInThePlayerLogsOutClosesThenTellsLua()
 	{
-		int port = TestBundles.FreePort();
+		int port = TestProcess.FreePort();
 		Process server = StartServer(port);
 		try
 		{

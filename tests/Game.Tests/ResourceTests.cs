@@ -64,10 +64,9 @@ sealed class TestBundles : IDisposable
 	// serves the CDN-only files with python's http.server, and loads settings naming it
 	public void ServeCdn()
 	{
-		int port = FreePort();
-		m_cdn = TestProcess.Start("python3", "-m", "http.server", port.ToString(), "--bind", "127.0.0.1", "--directory", m_dir);
-		TestProcess.WaitPort(port);
-		Settings("cdnUrl=http://127.0.0.1:" + port + "/");
+		string url;
+		m_cdn = TestProcess.Serve(m_dir, out url);
+		Settings("cdnUrl=" + url);
 	}
 
 	public static void Settings(params string[] lines)
@@ -76,15 +75,6 @@ sealed class TestBundles : IDisposable
 		Application.dataPath = TestEnv.DataDir(lines);
 		GameSetup.instance.Load();
 		Application.dataPath = saved;
-	}
-
-	public static int FreePort()
-	{
-		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		return port;
 	}
 
 	static void LoadManifest()
@@ -117,37 +107,6 @@ sealed class TestBundles : IDisposable
 		{
 			File.Delete(CHelper.persistentPathPlatform + hash);
 		}
-	}
-}
-
-static class TestProcess
-{
-	public static Process Start(string file, params string[] args)
-	{
-		ProcessStartInfo info = new ProcessStartInfo(file);
-		foreach (string a in args) info.ArgumentList.Add(a);
-		info.WorkingDirectory = TestEnv.Root;
-		info.RedirectStandardOutput = info.RedirectStandardError = true;
-		Process p = Process.Start(info);
-		p.BeginOutputReadLine();
-		p.BeginErrorReadLine();
-		return p;
-	}
-
-	public static void WaitPort(int port)
-	{
-		for (int i = 0; i < 200; i++)
-		{
-			try
-			{
-				using (TcpClient c = new TcpClient("127.0.0.1", port)) return;
-			}
-			catch (SocketException)
-			{
-				System.Threading.Thread.Sleep(25);
-			}
-		}
-		throw new TimeoutException("nothing listens on " + port);
 	}
 }
 

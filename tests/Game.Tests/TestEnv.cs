@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -99,6 +101,34 @@ public static class TestEnv
 	}
 
 	/// <summary>
+	/// A CDN resource list of the given files read as at a resource update. With nothing of type 0
+	/// to fetch that update finishes at once, so the running game state is kept out of its way.
+	/// </summary>
+	public static void ReadCdnList(params long[] hashes)
+	{
+		MemoryStream list = new MemoryStream();
+		BinaryWriter bw = new BinaryWriter(list);
+		bw.Write(hashes.Length);
+		for (int i = 0; i < hashes.Length; i++)
+		{
+			bw.Write(i + 1);
+			bw.Write(hashes[i]);
+		}
+		Dictionary<int, IState> states = (Dictionary<int, IState>)typeof(StateMachine)
+			.GetField("m_map", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StateMachine.instance);
+		IState game = states[Setup.stateGame];
+		states.Remove(Setup.stateGame);
+		try
+		{
+			ResPackHelper.instance.ReadFiles(new BinaryReader(new MemoryStream(list.ToArray())), new Dictionary<int, long>(), true);
+		}
+		finally
+		{
+			states[Setup.stateGame] = game;
+		}
+	}
+
+	/// <summary>
 	/// Runs the Player host in a fresh process and returns what it printed.
 	/// </summary>
 	public static string RunPlayer(string dataDir, string persistentDir, int frames)
@@ -119,5 +149,57 @@ public static class TestEnv
 			process.WaitForExit();
 			return output + error.Result;
 		}
+	}
+}
+
+static class TestProcess
+{
+	public static Process Start(string file, params string[] args)
+	{
+		ProcessStartInfo info = new ProcessStartInfo(file);
+		foreach (string a in args) info.ArgumentList.Add(a);
+		info.WorkingDirectory = TestEnv.Root;
+		info.RedirectStandardOutput = info.RedirectStandardError = true;
+		Process p = Process.Start(info);
+		p.BeginOutputReadLine();
+		p.BeginErrorReadLine();
+		return p;
+	}
+
+	public static void WaitPort(int port)
+	{
+		for (int i = 0; i < 200; i++)
+		{
+			try
+			{
+				using (TcpClient c = new TcpClient("127.0.0.1", port)) return;
+			}
+			catch (SocketException)
+			{
+				System.Threading.Thread.Sleep(25);
+			}
+		}
+		throw new TimeoutException("nothing listens on " + port);
+	}
+
+	public static int FreePort()
+	{
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return port;
+	}
+
+	/// <summary>
+	/// python's http.server over a folder, on a free port of 127.0.0.1 (the CDN stand-in).
+	/// </summary>
+	public static Process Serve(string dir, out string url)
+	{
+		int port = FreePort();
+		url = "http://127.0.0.1:" + port + "/";
+		Process p = Start("python3", "-m", "http.server", port.ToString(), "--bind", "127.0.0.1", "--directory", dir);
+		WaitPort(port);
+		return p;
 	}
 }

@@ -21,46 +21,6 @@ public class UpdateTests
 {
 	const int Frames = 400;
 
-	/// <summary>
-	/// python3 -m http.server over a folder, on a free port.
-	/// </summary>
-	sealed class Cdn : IDisposable
-	{
-		readonly Process m_process;
-		public readonly string url;
-
-		public Cdn(string dir)
-		{
-			int port = FreePort();
-			url = "http://127.0.0.1:" + port + "/";
-			ProcessStartInfo info = new ProcessStartInfo("python3", "-m http.server " + port + " --bind 127.0.0.1 --directory " + dir);
-			info.RedirectStandardError = info.RedirectStandardOutput = true;
-			m_process = Process.Start(info);
-			m_process.BeginErrorReadLine();
-			m_process.BeginOutputReadLine();
-			for (int i = 0; i < 200; i++)
-			{
-				try { new TcpClient("127.0.0.1", port).Dispose(); return; }
-				catch (SocketException) { Thread.Sleep(25); }
-			}
-		}
-
-		public void Dispose()
-		{
-			m_process.Kill();
-			m_process.Dispose();
-		}
-	}
-
-	static int FreePort()
-	{
-		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
-	}
-
 	static string Run(string persistent, string cdnUrl, params string[] lines)
 	{
 		string data = TestEnv.DataDir(lines.Concat(new[] { "cdnUrl=" + cdnUrl, "serverHost=" }).ToArray());
@@ -89,7 +49,7 @@ public class UpdateTests
 	public void BothFlagsOffGoStraightToTheGame()
 	{
 		string persistent = TestEnv.TempDir();
-		string log = Run(persistent, "http://127.0.0.1:" + FreePort() + "/", "updateCode=false", "updateRes=false");
+		string log = Run(persistent, "http://127.0.0.1:" + TestProcess.FreePort() + "/", "updateCode=false", "updateRes=false");
 
 		Assert.Contains("GameState OnEnter", log);
 		Assert.Contains("LuaMain Main", log);
@@ -100,11 +60,13 @@ public class UpdateTests
 	[Fact]
 	public void NewerMinorVersionDownloadsChangedFilesOnce()
 	{
-		using (Cdn cdn = new Cdn(Path.Combine(TestEnv.Root, "stubs", "cdn")))
+		string url;
+		Process cdn = TestProcess.Serve(Path.Combine(TestEnv.Root, "stubs", "cdn"), out url);
+		try
 		{
 			string persistent = TestEnv.TempDir();
 			string res = Path.Combine(persistent, "res");
-			string log = Run(persistent, cdn.url);
+			string log = Run(persistent, url);
 
 			Assert.Contains("UpdateCodeAndResources: updating code", log);
 			Assert.Contains("UpdateCodeAndResources: updating resources", log);
@@ -119,11 +81,15 @@ public class UpdateTests
 			Dictionary<string, DateTime> files = Files(res);
 			Assert.Equal(expected.OrderBy(s => s), files.Keys.OrderBy(s => s));
 
-			string second = Run(persistent, cdn.url);
+			string second = Run(persistent, url);
 
 			Assert.Contains("LuaZipHelper: Lua already unpacked, skip", second);
 			Assert.Contains("LuaMain Main", second);
 			Assert.Equal(files, Files(res));
+		}
+		finally
+		{
+			cdn.Kill();
 		}
 	}
 
@@ -134,19 +100,25 @@ public class UpdateTests
 		ProcessStartInfo info = new ProcessStartInfo("python3", "src/make_data.py --cdn-major 2 " + dir);
 		info.WorkingDirectory = TestEnv.Root;
 		Process.Start(info).WaitForExit();
-		using (Cdn cdn = new Cdn(dir))
+		string url;
+		Process cdn = TestProcess.Serve(dir, out url);
+		try
 		{
-			string log = Run(TestEnv.TempDir(), cdn.url);
+			string log = Run(TestEnv.TempDir(), url);
 
 			Assert.Contains("UpdateCodeAndResources: a new version of the app is out, please update the app", log);
 			Assert.DoesNotContain("GameState OnEnter", log);
+		}
+		finally
+		{
+			cdn.Kill();
 		}
 	}
 
 	[Fact]
 	public void NoCdnShowsTheNetworkError()
 	{
-		string log = Run(TestEnv.TempDir(), "http://127.0.0.1:" + FreePort() + "/");
+		string log = Run(TestEnv.TempDir(), "http://127.0.0.1:" + TestProcess.FreePort() + "/");
 
 		Assert.Contains("UpdateCodeAndResources: network error, please check the connection", log);
 		Assert.DoesNotContain("GameState OnEnter", log);
@@ -184,29 +156,7 @@ public class UpdateTests
 		ResPackHelper pack = ResPackHelper.instance;
 		long packaged = pack.GetFileCrcName(Crc.GetCrc("uis/prefabs/base/uiroot"));
 		long scene = Hash(unchecked((int)0xF0000001), 300, 1), model = Hash(7, 40, 1), bgm = Hash(8, 5, 2);
-		MemoryStream list = new MemoryStream();
-		BinaryWriter bw = new BinaryWriter(list);
-		long[] hashes = { packaged, scene, model, bgm };
-		bw.Write(hashes.Length);
-		for (int i = 0; i < hashes.Length; i++)
-		{
-			bw.Write(i + 1);
-			bw.Write(hashes[i]);
-		}
-
-		// nothing of type 0 to fetch finishes the update at once: keep the running game state
-		Dictionary<int, IState> states = (Dictionary<int, IState>)typeof(StateMachine)
-			.GetField("m_map", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StateMachine.instance);
-		IState game = states[Setup.stateGame];
-		states.Remove(Setup.stateGame);
-		try
-		{
-			pack.ReadFiles(new BinaryReader(new MemoryStream(list.ToArray())), new Dictionary<int, long>(), true);
-		}
-		finally
-		{
-			states[Setup.stateGame] = game;
-		}
+		TestEnv.ReadCdnList(packaged, scene, model, bgm);
 
 		Dictionary<int, ResPackHelper.ResDownLoadType> types = pack.downLoadTypes;
 		try
