@@ -14,5 +14,8 @@ public static class LuaBinder
 		Singleton_SceneManagerWrap.Register(L);
 		Data9377Wrap.Register(L);
 		J8ExtraGameDataWrap.Register(L);
+		BufferReaderWrap.Register(L);
+		NetHelperWrap.Register(L);
+		MainWrap.Register(L);
 	}
 }

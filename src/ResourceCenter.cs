@@ -53,6 +53,7 @@ public class ResourceCenter : Singleton<ResourceCenter>
             if(t == null)
             {
                 Logger.Error("-------- ResourceCenter LoadFile error, fileName, path = {0}, {1}, {2}", fileName, name, path);
+                return null;
             }
 
             byte[] datas = t.bytes;

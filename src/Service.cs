@@ -1,4 +1,5 @@
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
@@ -139,6 +140,31 @@ public class Service
                 data = m_messages.Dequeue();
             }
             Singleton<LuaManager>.instance.ProcessCmd(new BufferReader(data));
+        }
+    }
+
+    /// <summary>
+    /// Sends one message in the framing Run reads; without a connection nothing goes out.
+    /// </summary>
+    public void Send(byte[] data)
+    {
+        TcpClient client = m_client;
+        if (m_state != StateConnected || client == null)
+        {
+            Logger.Warning("Service: not connected, message not sent");
+            return;
+        }
+
+        byte[] message = new byte[4 + data.Length];
+        BinaryPrimitives.WriteInt32LittleEndian(message, data.Length);
+        data.CopyTo(message, 4);
+        try
+        {
+            client.GetStream().Write(message, 0, message.Length);
+        }
+        catch (Exception e)
+        {
+            Logger.Error("Service send failed: {0}", e.Message);
         }
     }
 

@@ -41,8 +41,8 @@ def rc4(data):
     return bytes(out)
 
 
-def node(name, components=(), children=()):
-    return {'name': name, 'components': list(components), 'children': list(children)}
+def node(name, components=(), children=(), **fields):
+    return dict(fields, name=name, components=list(components), children=list(children))
 
 
 def bundle(*assets, scenes=()):
@@ -59,7 +59,8 @@ def manifest(deps):
 
 DEPS = {'uis/prefabs/common': ['uis/atlas/atlas_expression']}
 UIROOT = prefab('uiroot', node('Canvas', ['Canvas', 'GraphicRaycaster', 'CanvasScaler'],
-                               [node('Huds'), node('Titles'), node('TitlesHide')]),
+                               [node('Huds'), node('Titles'), node('TitlesHide')],
+                               renderMode='ScreenSpaceCamera', worldCamera='Camera'),
                 node('Camera', ['Camera']))
 # name -> (type, content); the manifest bundle's name is "" (crc 0)
 PACKAGE = {

@@ -102,6 +102,16 @@ namespace LuaInterface
 			throw ArgError(l, index, "string", null);
 		}
 
+		// a Lua string as its raw bytes
+		public static byte[] CheckByteBuffer(IntPtr L, int index)
+		{
+			Lua l = Lua.FromIntPtr(L);
+			if (l.Type(index) != LuaType.String) {
+				throw ArgError(l, index, "string", null);
+			}
+			return l.ToBuffer(index, false);
+		}
+
 		internal static LuaException ArgError(Lua l, int index, string expected, string got)
 		{
 			return new LuaException(string.Format("bad argument #{0} ({1} expected, got {2})", index, expected, got ?? l.TypeName(index)));
@@ -183,6 +193,8 @@ namespace LuaInterface
 		public static int lua_gettop(IntPtr L) => Lua.FromIntPtr(L).GetTop();
 
 		public static void lua_pushstring(IntPtr L, string s) => ToLua.PushStr(Lua.FromIntPtr(L), s);
+
+		public static void lua_pushlstring(IntPtr L, byte[] str, int size) => Lua.FromIntPtr(L).PushBuffer(str.AsSpan(0, size).ToArray());
 
 		public static void lua_pushinteger(IntPtr L, long n) => Lua.FromIntPtr(L).PushInteger(n);
 

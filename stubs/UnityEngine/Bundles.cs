@@ -153,7 +153,11 @@ namespace UnityEngine
 			Object o;
 			switch (type)
 			{
-				case "GameObject": GameObject g = Node(a.GetProperty("root"), null); g.m_asset = true; o = g; break;
+				case "GameObject":
+					var canvases = new List<(Canvas, string)>();
+					GameObject g = Node(a.GetProperty("root"), null, canvases); g.m_asset = true; o = g;
+					foreach (var (cv, cam) in canvases) cv.worldCamera = g.GetComponentsInChildren<Camera>(true).FirstOrDefault(c => c.name == cam);
+					break;
 				case "TextAsset":
 					string b64 = S(a, "base64");
 					o = new TextAsset(name, b64 != null ? Convert.FromBase64String(b64) : Encoding.UTF8.GetBytes(S(a, "text") ?? "")); break;
@@ -173,7 +177,8 @@ namespace UnityEngine
 			o.name = name;
 			return o;
 		}
-		static GameObject Node(JsonElement n, Transform parent)
+		// a Canvas node may carry its renderMode and worldCamera (a camera node's name in the same prefab)
+		static GameObject Node(JsonElement n, Transform parent, List<(Canvas, string)> canvases)
 		{
 			string[] comps = n.TryGetProperty("components", out var cs) ? cs.EnumerateArray().Select(c => c.GetString()).ToArray() : new string[0];
 			GameObject g = new GameObject(comps.Contains("RectTransform"), S(n, "name") ?? "GameObject");
@@ -189,7 +194,13 @@ namespace UnityEngine
 				if (t == null) Debug.LogWarning("AssetBundle: no component type " + c);
 				else g.AddRaw(t);
 			}
-			if (n.TryGetProperty("children", out var ch)) foreach (JsonElement c in ch.EnumerateArray()) Node(c, g.transform);
+			if (S(n, "renderMode") is string mode)
+			{
+				Canvas cv = g.GetComponent<Canvas>();
+				cv.renderMode = Enum.Parse<RenderMode>(mode);
+				if (S(n, "worldCamera") is string cam) canvases.Add((cv, cam));
+			}
+			if (n.TryGetProperty("children", out var ch)) foreach (JsonElement c in ch.EnumerateArray()) Node(c, g.transform, canvases);
 			return g;
 		}
 		static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();

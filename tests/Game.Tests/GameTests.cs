@@ -34,5 +34,7 @@ public class GameTests
 
 		Assert.Equal(before.Select(n => (long)n + 3), after.Select(n => (long)n));
 		Assert.Equal(0.05f, Clock.instance.deltaTimeSec);
+		// LuaMain.Main closed the update screen
+		Assert.Empty(Object.FindObjectsOfType<UpdateCodeAndResources>());
 	}
 }

@@ -137,13 +137,14 @@ function LastCmd() return lastCmd end
 	{
 		LuaManager lua = Lua();
 		int start = TestEnv.Log.Count;
-		BufferReader reader = new BufferReader(new byte[] { 1, 0, 0, 0 });
+		BufferReader reader = new BufferReader(new byte[] { 7, 0, 0, 0, 2, 0, 0, 0, (byte)'o', (byte)'k' });
 		lua.ProcessCmd(reader);
 		lua.UpdateNetState(3);
 		Vector3 pos = new Vector3(10, 20, 0);
 		Assert.Equal(new object[] { false }, lua.CheckRaycastUI(pos));
 		Assert.Same(reader, Call("LastCmd")[0]);
 		var log = TestEnv.Log.Skip(start).ToList();
+		Assert.Contains("LuaMain ProcessCmd\t7\tok", log);
 		Assert.Contains("LuaMain UpdateNetState\t3", log);
 		Assert.Contains("LuaMain CheckRaycastUI\t" + pos, log);
 		Assert.Single(TestEnv.Log, "LuaMain Main");

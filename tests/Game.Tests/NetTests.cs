@@ -19,9 +19,11 @@ public class NetTests
 
 	static List<string> NetStates(int mark) => Since(mark).Where(l => l.StartsWith("LuaMain UpdateNetState")).ToList();
 
-	static Process StartServer(int port)
+	// what the server prints, from the first client on
+	static Process StartServer(int port, List<string> printed = null)
 	{
 		Process server = TestProcess.Start("python3", "stubs/server/game_server.py", port.ToString(), "hello");
+		server.OutputDataReceived += (s, e) => { if (e.Data != null && printed != null) lock (printed) printed.Add(e.Data); };
 		TestProcess.WaitPort(port);
 		return server;
 	}
@@ -36,22 +38,21 @@ public class NetTests
 			TestBundles.Settings("serverHost=127.0.0.1", "serverPort=" + port);
 			int mark = TestEnv.Log.Count;
 			Global.service.Initialize();
-			Assert.True(Host.RunUntil(() => Since(mark).Contains("LuaMain ProcessCmd\tBufferReader")));
+			Assert.True(Host.RunUntil(() => Since(mark).Contains("LuaMain ProcessCmd\t1\thello")));
 			Assert.Equal(2, Global.netState);
 			List<string> log = Since(mark);
 			Assert.True(log.IndexOf("LuaMain UpdateNetState\t2") < log.IndexOf("LuaMain OnLoginGateway"));
-			Assert.True(log.IndexOf("LuaMain OnLoginGateway") < log.IndexOf("LuaMain ProcessCmd\tBufferReader"));
+			Assert.True(log.IndexOf("LuaMain OnLoginGateway") < log.IndexOf("LuaMain ProcessCmd\t1\thello"));
 			List<string> states = NetStates(mark);
 			Assert.Equal(states.Distinct(), states);
 
-			// the message as Lua keeps it
+			// Lua read the whole message: one more read is a Lua error
 			Directory.CreateDirectory(CHelper.resPath + "nettest");
-			File.WriteAllText(CHelper.resPath + "nettest/NetProbe.lua", "function NetProbeLastCmd() return lastCmd end");
+			File.WriteAllText(CHelper.resPath + "nettest/NetProbe.lua", "function NetProbeReadPast() return pcall(lastCmd.ReadInt32, lastCmd) end");
 			LuaManager.instance.AddSearchResPath("nettest");
 			LuaManager.instance.DoFile("NetProbe");
-			BufferReader cmd = (BufferReader)LuaManager.instance.CallFunction("NetProbeLastCmd", new object[0])[0];
-			Assert.Equal(1, cmd.ReadInt32());
-			Assert.Equal("hello", cmd.ReadString());
+			object[] past = LuaManager.instance.CallFunction("NetProbeReadPast", new object[0]);
+			Assert.Equal((false, "BufferReader: read past the end of the message"), ((bool)past[0], (string)past[1]));
 
 			mark = TestEnv.Log.Count;
 			Global.BackToLogin();
@@ -108,12 +109,13 @@ public class NetTests
 	public void QuitInThePlayerLogsOutClosesThenTellsLua()
 	{
 		int port = TestProcess.FreePort();
-		Process server = StartServer(port);
+		List<string> printed = new List<string>();
+		Process server = StartServer(port, printed);
 		try
 		{
 			string data = TestEnv.DataDir("updateCode=false", "updateRes=false", "serverHost=127.0.0.1", "serverPort=" + port);
 			List<string> log = TestEnv.RunPlayer(data, TestEnv.TempDir(), 400).Split('\n').Select(l => l.TrimEnd('\r')).ToList();
-			int message = log.IndexOf("[Log] LuaMain ProcessCmd\tBufferReader");
+			int message = log.IndexOf("[Log] LuaMain ProcessCmd\t1\thello");
 			Assert.True(message > log.IndexOf("[Log] LuaMain OnLoginGateway"), string.Join("\n", log));
 			Assert.Single(log, l => l.Contains("Global::Terminate"));
 			string[] quit = { "[Log] LuaMain SendLogout", "[Log] Service closed", "[Log] Application.Quit", "[Log] LuaMain OnApplicationQuit" };
@@ -125,6 +127,9 @@ public class NetTests
 				Assert.True(next > at, line);
 				at = next;
 			}
+			// the server got the logout before the connection closed
+			Assert.True(SpinWait.SpinUntil(() => { lock (printed) return printed.Contains("client closed"); }, 5000));
+			lock (printed) Assert.Equal(new[] { "message 2 logout", "client closed" }, printed.SkipWhile(l => !l.StartsWith("message")));
 		}
 		finally
 		{

@@ -366,23 +366,15 @@ public class UiTests : IDisposable
 	[Fact]
 	public void UIParticleMaskClipsToRect()
 	{
-		UIHelper.rootCanvas.worldCamera = UIHelper.uiCamera;
-		try
-		{
-			RectTransform rect = Rect("Mask", null);
-			rect.position = new Vector3(10, 20, 0);
-			rect.sizeDelta = new Vector2(100, 50);
-			MeshRenderer r = Go("Fx", rect, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
-			r.sharedMaterial = new Material(Shader.Find("Particles/Mask"));
-			rect.gameObject.AddComponent<UIParticleMask>();
-			Host.Frame();
-			Material m = r.material;
-			Assert.Equal((1, -40f, -5f, 60f, 45f), (m.GetInt("_Active"), m.GetFloat("_MinX"), m.GetFloat("_MinY"), m.GetFloat("_MaxX"), m.GetFloat("_MaxY")));
-		}
-		finally
-		{
-			UIHelper.rootCanvas.worldCamera = null;
-		}
+		RectTransform rect = Rect("Mask", null);
+		rect.position = new Vector3(10, 20, 0);
+		rect.sizeDelta = new Vector2(100, 50);
+		MeshRenderer r = Go("Fx", rect, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+		r.sharedMaterial = new Material(Shader.Find("Particles/Mask"));
+		rect.gameObject.AddComponent<UIParticleMask>();
+		Host.Frame();
+		Material m = r.material;
+		Assert.Equal((1, -40f, -5f, 60f, 45f), (m.GetInt("_Active"), m.GetFloat("_MinX"), m.GetFloat("_MinY"), m.GetFloat("_MaxX"), m.GetFloat("_MaxY")));
 	}
 
 	[Fact]
@@ -471,49 +463,39 @@ public class UiTests : IDisposable
 	public void UIMapTransformMapsClicksAndPoints()
 	{
 		Canvas root = UIHelper.rootCanvas;
-		root.renderMode = RenderMode.ScreenSpaceCamera;
-		root.worldCamera = UIHelper.uiCamera;
-		try
-		{
-			GameObject ground = Go("Ground", null, typeof(BoxCollider));
-			ground.layer = LayerMask.NameToLayer("Ground");
-			ground.GetComponent<BoxCollider>().size = new Vector3(100, 1, 60);
-			// the map camera looks down: 7.2 screen pixels a unit
-			GameObject mapGo = Go("MapCamera", null, typeof(Camera), typeof(UIMapTransform));
-			mapGo.transform.position = new Vector3(0, 50, 0);
-			mapGo.transform.eulerAngles = new Vector3(90, 0, 0);
-			Camera mapCam = mapGo.GetComponent<Camera>();
-			mapCam.orthographic = true;
-			mapCam.orthographicSize = 50;
-			RectTransform img = Rect("Minimap", root.transform, typeof(RawImage));
-			img.pivot = Vector2.zero;
-			img.sizeDelta = new Vector2(250, 150);
-			img.localPosition = Vector3.zero;
-			UIMapTransform map = mapGo.GetComponent<UIMapTransform>();
-			Host.Frame();
-			map.Initialize(img.GetComponent<RawImage>(), new Vector3(-50, 0, -30), new Vector3(50, 0, 30));
+		GameObject ground = Go("Ground", null, typeof(BoxCollider));
+		ground.layer = LayerMask.NameToLayer("Ground");
+		ground.GetComponent<BoxCollider>().size = new Vector3(100, 1, 60);
+		// the map camera looks down: 7.2 screen pixels a unit
+		GameObject mapGo = Go("MapCamera", null, typeof(Camera), typeof(UIMapTransform));
+		mapGo.transform.position = new Vector3(0, 50, 0);
+		mapGo.transform.eulerAngles = new Vector3(90, 0, 0);
+		Camera mapCam = mapGo.GetComponent<Camera>();
+		mapCam.orthographic = true;
+		mapCam.orthographicSize = 50;
+		RectTransform img = Rect("Minimap", root.transform, typeof(RawImage));
+		img.pivot = Vector2.zero;
+		img.sizeDelta = new Vector2(250, 150);
+		img.localPosition = Vector3.zero;
+		UIMapTransform map = mapGo.GetComponent<UIMapTransform>();
+		Host.Frame();
+		map.Initialize(img.GetComponent<RawImage>(), new Vector3(-50, 0, -30), new Vector3(50, 0, 30));
 
-			Func<float, float, (bool, Vector3, Vector2)> click = (x, y) =>
-			{
-				Vector2 screen = RectTransformUtility.WorldToScreenPoint(UIHelper.uiCamera, img.TransformPoint(new Vector3(x, y)));
-				bool ok = map.CheckClickMapGround(screen, out Vector3 point, out Vector2 local);
-				return (ok, point, local);
-			};
-			var (hit, point, local) = click(25, 15);
-			Assert.True(hit);
-			Near(new Vector3(-40, 0.5f, -24), point);
-			Near(new Vector2(25, 15), local);
-			(hit, point, _) = click(-5, 75);
-			Assert.True(hit);
-			Near(new Vector3(-52 + 20 / 7.2f, 0.5f, 0), point);
-			(hit, point, _) = click(-200, 75);
-			Assert.Equal((false, Vector3.zero), (hit, point));
-			Near(new Vector3(-100, -60, 0), map.GetPointInMap(new Vector3(-40, 0, -24)));
-		}
-		finally
+		Func<float, float, (bool, Vector3, Vector2)> click = (x, y) =>
 		{
-			root.renderMode = RenderMode.ScreenSpaceOverlay;
-			root.worldCamera = null;
-		}
+			Vector2 screen = RectTransformUtility.WorldToScreenPoint(UIHelper.uiCamera, img.TransformPoint(new Vector3(x, y)));
+			bool ok = map.CheckClickMapGround(screen, out Vector3 point, out Vector2 local);
+			return (ok, point, local);
+		};
+		var (hit, point, local) = click(25, 15);
+		Assert.True(hit);
+		Near(new Vector3(-40, 0.5f, -24), point);
+		Near(new Vector2(25, 15), local);
+		(hit, point, _) = click(-5, 75);
+		Assert.True(hit);
+		Near(new Vector3(-52 + 20 / 7.2f, 0.5f, 0), point);
+		(hit, point, _) = click(-200, 75);
+		Assert.Equal((false, Vector3.zero), (hit, point));
+		Near(new Vector3(-100, -60, 0), map.GetPointInMap(new Vector3(-40, 0, -24)));
 	}
 }

@@ -129,6 +129,7 @@ public class UpdateTests
 	{
 		TestEnv.Boot();
 		Assert.Equal("name=demo\nversion=1\n", ResourceCenter.instance.LoadFileAsString("config/gameconfig.txt"));
+		Assert.Equal("", ResourceCenter.instance.LoadFileAsString("config/unlisted.txt"));
 
 		string path = CHelper.persistentPathPlatform + CodePackHelper.instance.GetFileName(Crc.GetCrc("gameconfig"));
 		byte[] plain = Encoding.UTF8.GetBytes("name=demo\nversion=2\n");

@@ -1,6 +1,7 @@
 -- Lua entry of the client: Main and the functions LuaManager looks up. No game UI ships with
--- these scripts, so each one only leaves a line in the log; per-frame ones log their first call
--- and count their calls in ticks.
+-- these scripts, so each one leaves a line in the log; per-frame ones log their first call and
+-- count their calls in ticks. Main closes the update screen, ProcessCmd reads the message and
+-- SendLogout sends the logout.
 
 ticks = {}
 
@@ -11,16 +12,22 @@ local function tick(name)
 	end
 end
 
+-- The C# Main class (MainWrap): the function Main below takes over its global name.
+local CSMain = Main
+
 function Main()
 	print("LuaMain Main")
+	CSMain.DestroyPreloadGameObject()
 end
 
 function OnLoginGateway()
 	print("LuaMain OnLoginGateway")
 end
 
+-- The logout message: int32 command 2, then the text led by its int32 length.
 function SendLogout()
 	print("LuaMain SendLogout")
+	NetHelper.Send(string.pack("<i4s4", 2, "logout"))
 end
 
 function OnLevelWasLoaded(level)
@@ -51,10 +58,11 @@ function OnSceneDestroy()
 	print("LuaMain OnSceneDestroy")
 end
 
--- The last message from the server stays in lastCmd; nothing reads it yet.
+-- A message from the server: int32 command, then its text. The last one stays in lastCmd.
 function ProcessCmd(reader)
 	lastCmd = reader
-	print("LuaMain ProcessCmd", reader)
+	local cmd = reader:ReadInt32()
+	print("LuaMain ProcessCmd", cmd, reader:ReadString())
 end
 
 function UpdateNetState(state)
