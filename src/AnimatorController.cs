@@ -47,7 +47,7 @@ public class AnimatorController : MonoBehaviour {
 				// force skips the 0.1 s blend and jumps straight to the state.
 				m_animator.CrossFade(state, force?0:m_fade_time, 0, 0.0f);
 			}
-		} else if (m_animation != null && m_current_state != state) {
+		} else if (m_animation != null && m_current_state != state && m_animation[state] != null) {
 			m_current_state = state;
 			if (force) {
 				// The legacy path applies speed only when forced; a crossfade keeps the clip's

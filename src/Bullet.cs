@@ -44,12 +44,12 @@ public class Bullet : MonoBehaviour
 			// rest of the way at a steady rate.
 			float progress = Time.deltaTime / m_total_time;
 			Vector3 pos = transform.position + new Vector3(forward.x, forward.y, forward.z) * progress;
-			transform.LookAt(pos);
 
-			// When total time is zero the step would divide by zero, so position is left alone and
-			// the distance check ends the flight.
+			// When total time is zero progress is not a number, so rotation and position are left
+			// alone and the distance check ends the flight.
 			if(m_total_time != 0)
 			{
+				transform.LookAt(pos);
 				transform.position += new Vector3(forward.x, forward.y, forward.z) * progress;
 			}
 

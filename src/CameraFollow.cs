@@ -208,6 +208,8 @@ public class CameraFollow : MonoBehaviour {
 						m_activeScale = true;
 						m_offsetPosition = m_followCamera.position - target.position;
 						m_offsetRotation = m_followCamera.eulerAngles;
+						// a new pinch is measured from where its fingers were before this frame
+						m_lastDist = Vector2.Distance(m_touches[0].position - m_touches[0].deltaPosition, m_touches[1].position - m_touches[1].deltaPosition);
 					}
 					activeDragScene = true;
 	

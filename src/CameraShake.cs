@@ -57,15 +57,21 @@ public class CameraShake : MonoBehaviour
             }
             m_shake_time = shakeTime;
             m_original_pos = m_shake_camera.position;
-            // With no delay, follow stops at once; otherwise LateUpdate stops it when the delay
-            // runs out.
-            if(m_shake_delay == 0)
+            // With no delay left, follow stops at once; otherwise LateUpdate stops it when the
+            // delay runs out.
+            if(m_shake_delay <= 0)
             {
                 Singleton<SceneManager>.instance.EnableCameraFollow(false);
             }
         }
         else
         {
+            // Stopped mid-shake: the camera goes back and follows again.
+            if(m_shake_time > 0 && m_shake_delay <= 0)
+            {
+                m_shake_camera.position = m_original_pos;
+                Singleton<SceneManager>.instance.EnableCameraFollow(true);
+            }
             m_shake_delay = 0;
             m_shake_time = 0;
             m_original_pos = Vector3.zero;

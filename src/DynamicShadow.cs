@@ -70,7 +70,7 @@ public class DynamicShadow : MonoBehaviour
 		{
 			return;
 		}
-		if(proj == null || proj.material == null || receiver == null)
+		if(proj == null || proj.material == null || receiver == null || cameraShadow == null)
 		{
 			return;
 		}

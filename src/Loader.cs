@@ -26,6 +26,7 @@ public class Loader
     AssetBundle m_bundle = null;
     bool m_done_self = false;
     int m_ref_count = 0;
+    bool m_destroyed = false;
     // Assets already taken from the bundle, so the same asset is handed out each time.
     Dictionary<string, UnityEngine.Object> m_assets = new Dictionary<string, UnityEngine.Object>();
 
@@ -103,6 +104,7 @@ public class Loader
 
     public void Destroy()
     {
+        m_destroyed = true;
         m_assets.Clear();
         if (m_bundle != null)
         {
@@ -141,5 +143,10 @@ public class Loader
         }
         www.Dispose();
         m_done_self = true;
+        // destroyed while its request ran: nothing else unloads the bundle
+        if (m_destroyed)
+        {
+            Destroy();
+        }
     }
 }

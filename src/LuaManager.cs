@@ -231,7 +231,9 @@ public class LuaManager : Singleton<LuaManager> {
 	public object[] CallFunction(string func, params object[] param) {
 		LuaFunction luaFunc = m_state.GetFunction(func);
 		if (luaFunc != null) {
-			return luaFunc.Call(param);
+			object[] ret = luaFunc.Call(param);
+			luaFunc.Dispose();
+			return ret;
 		}
 		return null;
 	}

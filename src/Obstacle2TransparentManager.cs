@@ -47,8 +47,8 @@ public class Obstacle2TransparentManager : Singleton<Obstacle2TransparentManager
 
 		for (int i = 0; i < m_list.Count; i ++) {
 			// The ray is tested against each collider directly, so the layer mask is not used
-			// here; 100 units is the reach.
-			if (m_list[i].GetCollider().Raycast(ray, out m_hit, 100.0f)) {
+			// here; it reaches the target, at most 100 units.
+			if (m_list[i].GetCollider().Raycast(ray, out m_hit, Mathf.Min((t_pos - cam_pos).magnitude, 100.0f))) {
 				m_list[i].SetEffect(true);
 			} else {
 				m_list[i].SetEffect(false);

@@ -82,11 +82,11 @@ public class ResPackHelper : Singleton<ResPackHelper>
 			long res_type = Int64.Parse(finish);
 
 			long checkNum = 0;
-			for (int i = 1; i <= 8 * 8; i++)  
+			for (int i = 0; i < 8 * 8; i++)  
 			{
-				checkNum = 2 << i;
+				checkNum = 1L << i;
 
-				if ((res_type & checkNum) > 0)  
+				if ((res_type & checkNum) != 0)  
 				{  
 					res_type -= checkNum;
 					m_finish_downLoad_type.Add (i);
@@ -110,7 +110,7 @@ public class ResPackHelper : Singleton<ResPackHelper>
 		m_finish_downLoad_type.Add (type);
 		for (int i = 0; i < m_finish_downLoad_type.Count; i++)
 		{
-			finish += 2 << (m_finish_downLoad_type [i] & 0x1f);
+			finish += 1L << m_finish_downLoad_type [i];
 		}
 
 		Utility.SaveToLocal (m_saveResUpdateType, finish.ToString());
@@ -265,10 +265,15 @@ public class ResPackHelper : Singleton<ResPackHelper>
 
 		BinaryReader br = new BinaryReader(fs);
 
-		ReadFiles (br, m_cdn_files, checkUpdate);
-
-		br.Close();
-		fs.Close();
+		try
+		{
+			ReadFiles (br, m_cdn_files, checkUpdate);
+		}
+		finally
+		{
+			br.Close();
+			fs.Close();
+		}
 	}
 
 	public void ReadFiles(BinaryReader br, Dictionary<int, long> dic, bool checkUpdate)

@@ -61,10 +61,13 @@ public class ResUpdateHelper : Singleton<ResUpdateHelper>
 			return;
 		}
 
-		for (int i = m_resFinishList.Count - 1; i >= 0; i--)
+		lock (m_resFinishList)
 		{
-			Singleton<ResPackHelper> .instance.UpdateDownLoadTypeByName (m_resFinishList [i]);
-			m_resFinishList.RemoveAt (i);
+			for (int i = m_resFinishList.Count - 1; i >= 0; i--)
+			{
+				Singleton<ResPackHelper> .instance.UpdateDownLoadTypeByName (m_resFinishList [i]);
+				m_resFinishList.RemoveAt (i);
+			}
 		}
 	}
 
@@ -97,7 +100,7 @@ public class ResUpdateHelper : Singleton<ResUpdateHelper>
 		}
 
 		string tmp_path = path + ".tmp";
-		FileStream fs = new FileStream(tmp_path, FileMode.OpenOrCreate,FileAccess.Write);
+		FileStream fs = new FileStream(tmp_path, FileMode.Create,FileAccess.Write);
 		fs.Write(data, 0, data.Length);
 		fs.Close();
 		fs.Dispose();
@@ -166,7 +169,7 @@ public class ResUpdateHelper : Singleton<ResUpdateHelper>
 		}
 
 		string tmp_path = path + ".tmp";
-		FileStream fs = new FileStream(tmp_path, FileMode.OpenOrCreate,FileAccess.Write);
+		FileStream fs = new FileStream(tmp_path, FileMode.Create,FileAccess.Write);
 		fs.Write(data, 0, data.Length);
 		fs.Close();
 		fs.Dispose();
@@ -298,21 +301,27 @@ public class ResUpdateHelper : Singleton<ResUpdateHelper>
 			{
 				if(File.Exists(path))
 				{
-					m_resFinishList.Add (Int64.Parse (name));
-					m_finishSize += 1;
+					lock (m_resFinishList)
+					{
+						m_resFinishList.Add (Int64.Parse (name));
+						m_finishSize += 1;
+					}
 					return;
 				}
 
 				FileStream fs = null;
 				string tmp_path = path + ".tmp";
-				fs = new FileStream(tmp_path, FileMode.OpenOrCreate,FileAccess.Write);
+				fs = new FileStream(tmp_path, FileMode.Create,FileAccess.Write);
 				fs.Write(data, 0, data.Length);
 				fs.Close();
 				fs.Dispose();
 
 				File.Move(tmp_path, path);
-				m_resFinishList.Add (Int64.Parse (name));
-				m_finishSize += 1;
+				lock (m_resFinishList)
+				{
+					m_resFinishList.Add (Int64.Parse (name));
+					m_finishSize += 1;
+				}
 			}, param);
 	}
 

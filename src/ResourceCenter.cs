@@ -119,6 +119,7 @@ public class ResourceCenter : Singleton<ResourceCenter>
         if(!string.IsNullOrEmpty(www.error))
         {
             Logger.Error("ResourceCenter Load Manifest error path, msg = {0}, {1}", path, www.error);
+            www.Dispose();
         }
         else
         {
@@ -478,7 +479,7 @@ public class ResourceCenter : Singleton<ResourceCenter>
         Apply(name, delegate(UnityEngine.Object obj) 
             {
                 UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
-            }, AssetType.TypeNormal);
+            }, AssetType.TypeScene);
     }
 
     /// <summary>
@@ -518,7 +519,9 @@ public class ResourceCenter : Singleton<ResourceCenter>
         Loader loader = FindLoader(name, m_loaded);
         if (loader != null)
         {
-            ReleaseDependency(name);
+            // audio, icon and atlas bundles never reference their dependencies
+            if (loader.type != AssetType.TypeAudio && loader.type != AssetType.TypeIcon && loader.type != AssetType.TypeAtlas)
+                ReleaseDependency(name);
 
             loader.Release();
             if (loader.refCount == 0)
@@ -537,6 +540,8 @@ public class ResourceCenter : Singleton<ResourceCenter>
     {
         for (int i = 0; i < m_loaded.Count; i++)
             m_loaded[i].Destroy();
+        for (int i = 0; i < m_loading.Count; i++)
+            m_loading[i].Destroy();
 
         m_loaded.Clear();
         m_loading.Clear();

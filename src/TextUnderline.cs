@@ -55,9 +55,7 @@ public class TextUnderLine : Text
         cachedTextGenerator.Populate(text, settings);
 
         var rect = rectTransform.rect;
-        // Pivot comes from the default font data's alignment, not from this label's own alignment
-        // setting.
-        var anchorPos = FontData.defaultFontData.alignment;
+        var anchorPos = alignment;
         var textAnchorPivot = GetTextAnchorPivot(anchorPos);
 
         Vector2 rtPivot = Vector2.zero;
@@ -95,9 +93,9 @@ public class TextUnderLine : Text
 
 					vEndPos = m_TempVerts[tempVertsIndex].position;
 
-					// fLine starts at 0 and only moves down, so the bar sits at the lowest glyph
-					// bottom but never above y = 0.
-					if(fLine > m_TempVerts[tempVertsIndex].position.y)
+					// fLine starts at the first glyph's bottom and only moves down, so the bar sits
+					// at the lowest glyph bottom.
+					if(i == 3 || fLine > m_TempVerts[tempVertsIndex].position.y)
 					fLine = m_TempVerts[tempVertsIndex].position.y;
 				}
 			}
@@ -118,7 +116,7 @@ public class TextUnderLine : Text
 
 					vEndPos = m_TempVerts[tempVertsIndex].position;
 
-					if(fLine > m_TempVerts[tempVertsIndex].position.y)
+					if(i == 3 || fLine > m_TempVerts[tempVertsIndex].position.y)
 					fLine = m_TempVerts[tempVertsIndex].position.y;
 				}
 			}
@@ -128,10 +126,11 @@ public class TextUnderLine : Text
 		vEndPos.y = fLine;
        try
 	   {
-      		// Regenerates the cached text as "_" to borrow its vertices; the generator no longer
-      		// holds the label text after this.
-      		cachedTextGenerator.Populate("_", settings);
-      		var tUnderlineVerts = cachedTextGenerator.verts;
+      		// A generator of its own lays out "_" to borrow its vertices, so the cached one keeps
+      		// the label text.
+      		TextGenerator tUnderlineGenerator = new TextGenerator();
+      		tUnderlineGenerator.Populate("_", settings);
+      		var tUnderlineVerts = tUnderlineGenerator.verts;
 			if(enabledUnderLine)
       		AddUnderlineQuad(toFill, tUnderlineVerts, vStartPos, vEndPos);
 	   }

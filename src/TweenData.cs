@@ -29,7 +29,7 @@ public class TweenData
         m_action = action;
         // A non-positive duration becomes one second, so the speed division below never divides by
         // zero.
-        if (m_time <= 0) m_time = 1;
+        if (m_time <= 0) m_time = m_maxTime = 1;
         m_trans = go.transform;
         // Speed is distance per second: begin (0,0,0) to end (4,0,0) over 2 s gives (2,0,0).
         m_speed = (end - begin) / m_time;

@@ -39,9 +39,7 @@ public class TweenDataRotation : TweenData
             }
             else
             {
-                // Rotate gets the whole speed vector each frame, in degrees, with no frame delta
-                // applied.
-                m_trans.Rotate(m_speed);
+                m_trans.Rotate(m_speed * Time.deltaTime);
             }
             if (m_time <= 0)
             {

@@ -31,19 +31,16 @@ public class UIAnimation : MonoBehaviour
 	/// </summary>
 	void OnDisable()
 	{
-		if(m_graphic != null)
-		{
-			if(activeCol)
-			m_graphic.color = colBegin;
+		if(activeCol && m_graphic != null)
+		m_graphic.color = colBegin;
 
-			if(activeScale)
-			transform.localScale = Vector3.one * beginScale;
-			
-			if(activeScale || activeCol)
-			{
-				m_deltaTime = 0f;
-				m_count = 0;
-			}
+		if(activeScale)
+		transform.localScale = Vector3.one * beginScale;
+		
+		if(activeScale || activeCol)
+		{
+			m_deltaTime = 0f;
+			m_count = 0;
 		}
 	}
 	

@@ -44,9 +44,11 @@ public class UIMapTransform : MonoBehaviour
 
     private void Start ()
     {
-        // This replaces any camera set in the inspector with one on this object, or null if there
-        // is none.
-        sceneMapCamera = gameObject.GetComponent<Camera>();
+        // Without a camera set in the inspector, the one on this object is used.
+        if (sceneMapCamera == null)
+        {
+            sceneMapCamera = gameObject.GetComponent<Camera>();
+        }
     }
 
     /// <summary>
@@ -112,8 +114,8 @@ public class UIMapTransform : MonoBehaviour
         vect2 = backPos;
 
         // Scale from minimap pixels to the scene map's UI span, then offset by the scene's
-        // bottom-left corner.
-        backPos = m_ratio * backPos + m_uiLeftBottom;
+        // centre, as GetPointInMap does.
+        backPos = m_ratio * backPos + (m_uiLeftBottom + m_uiRightTop) / 2;
         Vector3 pos = UIScreenToWorldPoint(backPos);
         if (CheckPosIsInGround(pos, out vect3))
         {

@@ -87,8 +87,9 @@ public class UIRotate : MonoBehaviour
 
     public void Reset()
     {
-        // Only the stored angles reset; the transform changes on the next Update while rotation is
-        // active.
+        // The stored angles and the turned angle reset; the transform changes on the next Update
+        // while rotation is active.
         m_angles = m_defAngles;
+        m_angleDelta = 0;
     }
 }

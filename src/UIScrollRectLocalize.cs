@@ -62,7 +62,7 @@ public class UIScrollRectLocalize : MonoBehaviour {
         float length = m_content.rect.width;
         // Index is one-based: index 1 places the content at the start plus offset, each step adds
         // gridLength.
-        Vector3 pos = m_beginPos + new Vector3(GetGridPos(index - 1), 0, 0);
+        Vector3 pos = m_beginPos - new Vector3(GetGridPos(index - 1), 0, 0);
         m_content.localPosition = pos;
     }
 
@@ -75,7 +75,7 @@ public class UIScrollRectLocalize : MonoBehaviour {
 
     float GetGridPos(int index)
     {
-         // Horizontal and vertical both move in the positive axis direction.
+         // Content moves left (negative x) for horizontal and up (positive y) for vertical.
          return index * gridLength+offset;
     }
 
@@ -83,7 +83,7 @@ public class UIScrollRectLocalize : MonoBehaviour {
     {
         if (type == LayoutType.Horizontal)
         {
-            return new Vector3(trans.rect.width, 0, 0);
+            return new Vector3(-trans.rect.width, 0, 0);
         }
         else
         {

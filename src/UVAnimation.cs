@@ -17,6 +17,8 @@ public class UVAnimation : MonoBehaviour {
 	private float m_time = 0;
 	private bool m_isPlayed = false;
 	private System.Collections.Generic.List<Material> m_mats = new System.Collections.Generic.List<Material>();
+	// the instanced copies without _MainTex, destroyed with the others
+	private System.Collections.Generic.List<Material> m_others = new System.Collections.Generic.List<Material>();
 	// Use this for initialization
 	void Start () {
 		Renderer[] renders = null;
@@ -39,6 +41,10 @@ public class UVAnimation : MonoBehaviour {
 				{
 					m_mats.Add(r.materials[j]);
 				}
+				else if(r.materials[j] != null)
+				{
+					m_others.Add(r.materials[j]);
+				}
 			}
 		}
 		m_offset = from;
@@ -48,6 +54,8 @@ public class UVAnimation : MonoBehaviour {
 	}
     void OnDestroy()
     {
+        m_mats.AddRange(m_others);
+        m_others.Clear();
         for (int i = 0; i < m_mats.Count; ++i )
         {
             GameObject.DestroyImmediate(m_mats[i]);
@@ -68,13 +76,17 @@ public class UVAnimation : MonoBehaviour {
         }
 		
         m_time += Time.deltaTime;
-        // Time wraps to zero at the end. Without loop, m_isPlayed stops all later updates.
+        // With loop, time wraps to zero at the end; without, this frame shows 'to' and m_isPlayed
+        // stops all later updates.
         if (m_time >= duration)
         {
-            m_time = 0;
 			if(!loop)
 			{
 				m_isPlayed = true;
+			}
+			else
+			{
+				m_time = 0;
 			}
         }
 		

@@ -156,7 +156,7 @@ public class VersionHelper : Singleton<VersionHelper>
 			}
 
 			string tmp_path = path + ".tmp";
-			FileStream fs = new FileStream(tmp_path, FileMode.OpenOrCreate,FileAccess.Write);
+			FileStream fs = new FileStream(tmp_path, FileMode.Create,FileAccess.Write);
 			fs.Write(data, 0, data.Length);
 			fs.Close();
 			fs.Dispose();

@@ -21,8 +21,7 @@ public class AudioManager : Singleton<AudioManager>
     List<AudioSource> m_audioSource_list = new List<AudioSource>();
 
     /// <summary>
-    /// Not read or written by any method here; muting state is carried only by the volumes set in
-    /// ShieldVoice.
+    /// Set by ShieldVoice; sources started while it is on start muted.
     /// </summary>
     bool m_isShieldVoice = false;
 
@@ -55,6 +54,7 @@ public class AudioManager : Singleton<AudioManager>
     /// </summary>
     public void ShieldVoice(bool stat)
     {
+        m_isShieldVoice = stat;
         if (stat)
         {
             m_source_bg.volume = 0.0f;
@@ -113,7 +113,7 @@ public class AudioManager : Singleton<AudioManager>
             source = go.AddComponent<AudioSource>();
         }
         source.playOnAwake = false;
-        source.volume = m_source_ui_volume;
+        source.volume = m_isShieldVoice ? 0.0f : m_source_ui_volume;
         if (!m_audioSource_list.Contains(source))
         {
             m_audioSource_list.Add(source);
@@ -159,7 +159,7 @@ public class AudioManager : Singleton<AudioManager>
         if (m_source_bg != null && m_play_bgm && m_clip_bgm != null)
         {
             m_source_bg.clip = m_clip_bgm;
-            m_source_bg.volume = m_source_bg_volume;
+            m_source_bg.volume = m_isShieldVoice ? 0.0f : m_source_bg_volume;
             m_source_bg.Play();
         }
     }
@@ -177,14 +177,18 @@ public class AudioManager : Singleton<AudioManager>
         }
         else
         {
-            // The name is stored before the load finishes; if loading fails it stays set, so a
-            // later call with the same name will not retry the load.
+            // The name is stored before the load finishes and cleared if loading fails, so a
+            // later call with the same name retries the load.
             m_bgm_name = name;
             Utility.LoadAudio(name, delegate(Object obj)
             {
                 if (obj == null)
                 {
                     Logger.Error("-------- AudioManager PlayBgm load music error, name = {0}", name);
+                    if (m_bgm_name == name)
+                    {
+                        m_bgm_name = string.Empty;
+                    }
                     return;
                 }
                 AudioClip clip = (obj as AudioClip);
@@ -288,7 +292,7 @@ public class AudioManager : Singleton<AudioManager>
         AudioSource source = CreateAudioSource(go);
         source.loop = loop;
         source.clip = clip;
-        source.volume = volume;
+        source.volume = m_isShieldVoice ? 0.0f : volume;
         source.Play();
     }
 

@@ -75,6 +75,8 @@ public class DownloadTests : IDisposable
 		ResPackHelper.ResDownLoadType one = m_pack.downLoadTypes[1];
 		int files = m_update.finishSize, finish = m_pack.finish, downloading = m_update.donwLoadingSize;
 		List<object> done = new List<object>();
+		// a longer temporary file left by an interrupted write
+		File.WriteAllText(Local(a) + ".tmp", new string('x', 300));
 
 		m_update.DownLoadResByType(1, t => done.Add(t), Setup.maxDownLoadSpeed);
 		Assert.True(one.isDownloading);
@@ -89,7 +91,7 @@ public class DownloadTests : IDisposable
 		Assert.Equal(new[] { 2, 160 }, new[] { one.finishCount, one.finishSize });
 		Assert.False(one.isDownloading);
 		Assert.False(m_pack.downLoadTypes.ContainsKey(1));
-		Assert.Equal("4", PlayerPrefs.GetString("ResUpdateType"));
+		Assert.Equal("2", PlayerPrefs.GetString("ResUpdateType"));
 		m_pack.LoadFinishUpdateType();
 		Assert.True(m_pack.CheckResTypeFinish(1));
 
@@ -106,7 +108,7 @@ public class DownloadTests : IDisposable
 		Assert.Equal(new object[] { 1, 2 }, done);
 		Assert.True(File.Exists(Local(c)));
 		Assert.False(File.Exists(Local(a)));
-		Assert.Equal("12", PlayerPrefs.GetString("ResUpdateType"));
+		Assert.Equal("6", PlayerPrefs.GetString("ResUpdateType"));
 	}
 
 	[Fact]

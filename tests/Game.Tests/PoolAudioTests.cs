@@ -138,6 +138,12 @@ public class PoolAudioTests
 
 			audio.ShieldVoice(true);
 			Assert.All(new[] { bg, ui, npcSource, front.GetComponent<AudioSource>() }, s => Assert.Equal(0f, s.volume));
+			// started while shielded: silent too
+			audio.PlayBgm();
+			GameObject late = new GameObject("late");
+			audio.PlaySoundDirect(late, npcSource.clip);
+			audio.PlaySound(behind, npcSource.clip, true, 0.8f);
+			Assert.All(new[] { bg, late.GetComponent<AudioSource>(), behind.GetComponent<AudioSource>() }, s => Assert.Equal(0f, s.volume));
 			audio.ShieldVoice(false);
 			Assert.Equal(0.5f, bg.volume);
 			Assert.All(new[] { ui, npcSource, behind.GetComponent<AudioSource>() }, s => Assert.Equal(0.25f, s.volume));
@@ -154,6 +160,7 @@ public class PoolAudioTests
 			Object.Destroy(npc);
 			Object.Destroy(front);
 			Object.Destroy(behind);
+			Object.Destroy(late);
 		}
 	}
 }

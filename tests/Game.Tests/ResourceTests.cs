@@ -163,6 +163,7 @@ public class ResourceTests
 			b.Add("t/x", TestBundles.PrefabBundle("x"), 0, true, "t/d");
 			b.Add("t/d", TestBundles.PrefabBundle("d"));
 			b.Add("t/y", TestBundles.PrefabBundle("y"));
+			b.Add("t/i", TestBundles.PrefabBundle("i"), 0, true, "t/y");
 			b.Use();
 
 			List<UnityEngine.Object> got = new List<UnityEngine.Object>();
@@ -195,9 +196,22 @@ public class ResourceTests
 			UnityEngine.Object y = null;
 			ResourceCenter.instance.Apply("t/y", obj => y = obj);
 			Assert.True(Host.RunUntil(() => y != null));
+			// an icon bundle takes no reference on its dependency, and gives none back
+			UnityEngine.Object icon = null;
+			ResourceCenter.instance.Apply("t/i", "i", obj => icon = obj, AssetType.TypeIcon);
+			Assert.True(Host.RunUntil(() => icon != null));
+			ResourceCenter.instance.Release("t/i");
+			Assert.Equal(1, TestBundles.Loaded("t/y").refCount);
+
+			ResourceCenter.instance.Apply("t/x", obj => { });
+			Host.Frame();
+			Loader loading = TestBundles.Queue("m_loading").First(l => l.name == "t/x");
 			ResourceCenter.instance.ReleaseAll();
 			Assert.Empty(TestBundles.Queue("m_loaded"));
 			Assert.True(y == null);
+			// a request still running when all was released unloads its bundle when it ends
+			Assert.True(Host.RunUntil(() => loading.doneSelf));
+			Assert.Null(typeof(Loader).GetField("m_bundle", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loading));
 		}
 	}
 
@@ -237,10 +251,17 @@ public class ResourceTests
 		using (TestBundles b = new TestBundles())
 		{
 			b.Add("t/scenes/town", TestBundles.SceneBundle("Town"));
+			b.Add("t/scenes/port", TestBundles.SceneBundle("Port"), 0, false);
 			b.Use();
+			b.ServeCdn();
 
 			ResourceCenter.instance.LoadSceneAsync("t/scenes/Town");
 			Assert.True(Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Town"));
+
+			// a scene bundle missing here is downloaded again first
+			Application.platform = RuntimePlatform.Android;
+			ResourceCenter.instance.LoadSceneAsync("t/scenes/Port");
+			Assert.True(Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Port"));
 		}
 	}
 }

@@ -214,7 +214,7 @@ public class UiTests : IDisposable
 		var loop = new TweenDataRotation(b, Vector3.zero, new Vector3(0, 0, 80), true, 1f, () => calls++, true);
 		var around = new TweenDataRotation(c, Vector3.zero, new Vector3(0, 0, 40), true, 1f, null, false, true);
 		for (int i = 0; i < 6; i++) { Host.Frame(0.25f); once.OnUpdate(); loop.OnUpdate(); if (i < 2) around.OnUpdate(); }
-		Assert.Equal(new[] { 80f, 120f, 80f }, new[] { a, b, c }.Select(g => (float)Math.Round(g.transform.localEulerAngles.z, 2)));
+		Assert.Equal(new[] { 80f, 120f, 20f }, new[] { a, b, c }.Select(g => (float)Math.Round(g.transform.localEulerAngles.z, 2)));
 		Assert.Equal((2, true, false), (calls, once.CheckEnd(), loop.CheckEnd()));
 	}
 
@@ -283,7 +283,7 @@ public class UiTests : IDisposable
 		Host.Frame(0.5f);
 		Assert.All(mats, m => Assert.Equal(new Vector2(1, 0.5f), m.mainTextureOffset));
 		Host.RunFrames(4, 0.5f);
-		Assert.Equal(new[] { Vector2.zero, new Vector2(1, 0.5f) }, mats.Select(m => m.mainTextureOffset));
+		Assert.Equal(new[] { new Vector2(4, 2), new Vector2(1, 0.5f) }, mats.Select(m => m.mainTextureOffset));
 	}
 
 	[Fact]
@@ -312,6 +312,10 @@ public class UiTests : IDisposable
 		UIVertex[] bar = text.vertices.Skip(12).ToArray();
 		Assert.Equal(new[] { new Vector3(-100, -25), new Vector3(-62, -25), new Vector3(-62, -23), new Vector3(-100, -23) }, bar.Select(v => v.position));
 		Assert.All(bar, v => Assert.Equal(text.color, (Color)v.color));
+		// glyphs above the rect's centre: the bar still runs under them
+		text.alignment = TextAnchor.UpperLeft;
+		Host.Frame();
+		Assert.Equal(text.vertices[3].position.y, text.vertices[12].position.y);
 		text.enabledUnderLine = false;
 		text.SetVerticesDirty();
 		Host.Frame();
@@ -439,7 +443,7 @@ public class UiTests : IDisposable
 		loc.offset = 10;
 		loc.gameObject.SetActive(true);
 		loc.LocalizeIndex(3);
-		Assert.Equal(new Vector3(240, 0, 0), scroll.content.localPosition);
+		Assert.Equal(new Vector3(-240, 0, 0), scroll.content.localPosition);
 	}
 
 	[Fact]
@@ -467,17 +471,18 @@ public class UiTests : IDisposable
 		ground.layer = LayerMask.NameToLayer("Ground");
 		ground.GetComponent<BoxCollider>().size = new Vector3(100, 1, 60);
 		// the map camera looks down: 7.2 screen pixels a unit
-		GameObject mapGo = Go("MapCamera", null, typeof(Camera), typeof(UIMapTransform));
+		GameObject mapGo = Go("MapCamera", null, typeof(Camera));
 		mapGo.transform.position = new Vector3(0, 50, 0);
 		mapGo.transform.eulerAngles = new Vector3(90, 0, 0);
 		Camera mapCam = mapGo.GetComponent<Camera>();
 		mapCam.orthographic = true;
 		mapCam.orthographicSize = 50;
 		RectTransform img = Rect("Minimap", root.transform, typeof(RawImage));
-		img.pivot = Vector2.zero;
 		img.sizeDelta = new Vector2(250, 150);
 		img.localPosition = Vector3.zero;
-		UIMapTransform map = mapGo.GetComponent<UIMapTransform>();
+		// the camera set as in the inspector, on another object
+		UIMapTransform map = Go("Map", null, typeof(UIMapTransform)).GetComponent<UIMapTransform>();
+		map.sceneMapCamera = mapCam;
 		Host.Frame();
 		map.Initialize(img.GetComponent<RawImage>(), new Vector3(-50, 0, -30), new Vector3(50, 0, 30));
 
@@ -487,15 +492,16 @@ public class UiTests : IDisposable
 			bool ok = map.CheckClickMapGround(screen, out Vector3 point, out Vector2 local);
 			return (ok, point, local);
 		};
+		// the minimap's centre is the scene's centre
 		var (hit, point, local) = click(25, 15);
 		Assert.True(hit);
-		Near(new Vector3(-40, 0.5f, -24), point);
+		Near(new Vector3(10, 0.5f, 6), point);
 		Near(new Vector2(25, 15), local);
-		(hit, point, _) = click(-5, 75);
+		(hit, point, _) = click(-130, 0);
 		Assert.True(hit);
 		Near(new Vector3(-52 + 20 / 7.2f, 0.5f, 0), point);
-		(hit, point, _) = click(-200, 75);
+		(hit, point, _) = click(-200, 0);
 		Assert.Equal((false, Vector3.zero), (hit, point));
-		Near(new Vector3(-100, -60, 0), map.GetPointInMap(new Vector3(-40, 0, -24)));
+		Near(new Vector3(25, 15, 0), map.GetPointInMap(new Vector3(10, 0, 6)));
 	}
 }

@@ -116,6 +116,30 @@ public class UpdateTests
 	}
 
 	[Fact]
+	public void AResourceMissingOnTheCdnIsLoggedAndTheUpdateEnds()
+	{
+		string dir = TestEnv.TempDir();
+		ProcessStartInfo info = new ProcessStartInfo("python3", "src/make_data.py " + dir);
+		info.WorkingDirectory = TestEnv.Root;
+		Process.Start(info).WaitForExit();
+		long missing = New("101", "100").First(h => (h & 0x3f) == 0);
+		File.Delete(Path.Combine(dir, "res", missing.ToString()));
+		string url;
+		Process cdn = TestProcess.Serve(dir, out url);
+		try
+		{
+			string log = Run(TestEnv.TempDir(), url);
+
+			Assert.Contains("UpdateState OnResource error !!! name = " + missing, log);
+			Assert.Contains("GameState OnEnter", log);
+		}
+		finally
+		{
+			cdn.Kill();
+		}
+	}
+
+	[Fact]
 	public void NoCdnShowsTheNetworkError()
 	{
 		string log = Run(TestEnv.TempDir(), "http://127.0.0.1:" + TestProcess.FreePort() + "/");
@@ -176,10 +200,15 @@ public class UpdateTests
 
 			Assert.Equal(2, finished);
 			Assert.False(types.ContainsKey(2));
-			Assert.Equal("8", PlayerPrefs.GetString("ResUpdateType"));
+			Assert.Equal("4", PlayerPrefs.GetString("ResUpdateType"));
 			pack.LoadFinishUpdateType();
 			Assert.True(pack.CheckResTypeFinish(2));
 			Assert.False(pack.CheckResTypeFinish(1));
+			// types range to 63
+			pack.SaveFinishUpdateType(30);
+			pack.SaveFinishUpdateType(63);
+			pack.LoadFinishUpdateType();
+			Assert.Equal(new[] { 2, 30, 63 }, Enumerable.Range(0, 64).Where(pack.CheckResTypeFinish));
 		}
 		finally
 		{

@@ -183,6 +183,21 @@ public class WorldTests : IDisposable
 		Assert.InRange(m_cam.transform.position.y, 5f, 5.5f);
 		Assert.True(Host.RunUntil(() => !shake.activeShake, 10, 0.05f));
 		Assert.Equal((true, new Vector3(0, 5, 0)), (follow.active, m_cam.transform.position));
+
+		// a Delay longer than shakeDelay has passed already: follow stops at once
+		GameObject late = Go("LateShake");
+		late.SetActive(false);
+		late.AddComponent<Delay>().delayTime = 0.5f;
+		shake = late.AddComponent<CameraShake>();
+		shake.shakeDelay = 0.1f;
+		shake.shakeTime = 1f;
+		late.SetActive(true);
+		shake.SetCameraShake(true);
+		Assert.False(follow.active);
+		Host.Frame(0.05f);
+		// stopped mid-shake: back in place and following
+		shake.SetCameraShake(false);
+		Assert.Equal((true, new Vector3(0, 5, 0)), (follow.active, m_cam.transform.position));
 	}
 
 	[Fact]
@@ -295,6 +310,16 @@ public class WorldTests : IDisposable
 		Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName(Setup.idle));
 		Host.Frame();
 		Assert.Equal((true, 2f), (animator.GetCurrentAnimatorStateInfo(0).IsName(Setup.run), animator.speed));
+
+		// a legacy Animation skips a forced state it has no clip for
+		GameObject legacy = Go("Legacy");
+		Animation anim = Go("Model", typeof(Animation)).GetComponent<Animation>();
+		anim.transform.SetParent(legacy.transform);
+		anim.AddClip(null, Setup.idle);
+		ctrl = legacy.AddComponent<AnimatorController>();
+		ctrl.PlayAnim("missing", true, 1);
+		ctrl.PlayAnim(Setup.idle, true, 2);
+		Assert.Equal((true, 2f), (anim.IsPlaying(Setup.idle), anim[Setup.idle].speed));
 	}
 
 	[Fact]
