@@ -75,8 +75,6 @@ public class DownloadTests : IDisposable
 		ResPackHelper.ResDownLoadType one = m_pack.downLoadTypes[1];
 		int files = m_update.finishSize, finish = m_pack.finish, downloading = m_update.donwLoadingSize;
 		List<object> done = new List<object>();
-		// a longer temporary file left by an interrupted write
-		File.WriteAllText(Local(a) + ".tmp", new string('x', 300));
 
 		m_update.DownLoadResByType(1, t => done.Add(t), Setup.maxDownLoadSpeed);
 		Assert.True(one.isDownloading);

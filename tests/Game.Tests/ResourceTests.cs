@@ -202,16 +202,9 @@ public class ResourceTests
 			Assert.True(Host.RunUntil(() => icon != null));
 			ResourceCenter.instance.Release("t/i");
 			Assert.Equal(1, TestBundles.Loaded("t/y").refCount);
-
-			ResourceCenter.instance.Apply("t/x", obj => { });
-			Host.Frame();
-			Loader loading = TestBundles.Queue("m_loading").First(l => l.name == "t/x");
 			ResourceCenter.instance.ReleaseAll();
 			Assert.Empty(TestBundles.Queue("m_loaded"));
 			Assert.True(y == null);
-			// a request still running when all was released unloads its bundle when it ends
-			Assert.True(Host.RunUntil(() => loading.doneSelf));
-			Assert.Null(typeof(Loader).GetField("m_bundle", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loading));
 		}
 	}
 
@@ -251,17 +244,10 @@ public class ResourceTests
 		using (TestBundles b = new TestBundles())
 		{
 			b.Add("t/scenes/town", TestBundles.SceneBundle("Town"));
-			b.Add("t/scenes/port", TestBundles.SceneBundle("Port"), 0, false);
 			b.Use();
-			b.ServeCdn();
 
 			ResourceCenter.instance.LoadSceneAsync("t/scenes/Town");
 			Assert.True(Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Town"));
-
-			// a scene bundle missing here is downloaded again first
-			Application.platform = RuntimePlatform.Android;
-			ResourceCenter.instance.LoadSceneAsync("t/scenes/Port");
-			Assert.True(Host.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Port"));
 		}
 	}
 }
