@@ -76,19 +76,18 @@ public class ResPackHelper : Singleton<ResPackHelper>
 	public void LoadFinishUpdateType()
 	{
 		m_finish_downLoad_type.Clear ();
-		string finish = PlayerPrefs.GetString (m_saveResUpdateType);
-		if (!string.IsNullOrEmpty (finish))
+		string savedFlags = PlayerPrefs.GetString (m_saveResUpdateType);
+		if (!string.IsNullOrEmpty (savedFlags))
 		{
-			long res_type = Int64.Parse(finish);
+			long finishedFlags = Int64.Parse(savedFlags);
 
-			long checkNum = 0;
 			for (int i = 0; i < 8 * 8; i++)  
 			{
-				checkNum = 1L << i;
+				long checkNum = 1L << i;
 
-				if ((res_type & checkNum) != 0)  
+				if ((finishedFlags & checkNum) != 0)  
 				{  
-					res_type -= checkNum;
+					finishedFlags -= checkNum;
 					m_finish_downLoad_type.Add (i);
 				}  
 			}
@@ -106,14 +105,14 @@ public class ResPackHelper : Singleton<ResPackHelper>
 			return;
 		}
 
-		long finish = 0L;
+		long finishedFlags = 0L;
 		m_finish_downLoad_type.Add (type);
 		for (int i = 0; i < m_finish_downLoad_type.Count; i++)
 		{
-			finish += 1L << m_finish_downLoad_type [i];
+			finishedFlags += 1L << m_finish_downLoad_type [i];
 		}
 
-		Utility.SaveToLocal (m_saveResUpdateType, finish.ToString());
+		Utility.SaveToLocal (m_saveResUpdateType, finishedFlags.ToString());
 	}
 	/// <summary>
 	/// 检查类型是否已下载
@@ -208,12 +207,12 @@ public class ResPackHelper : Singleton<ResPackHelper>
 	{
 		SaveFinishUpdateType (type);
 
-		ResDownLoadType modelType = m_downLoad_types [type];
+		ResDownLoadType downLoadType = m_downLoad_types [type];
 		m_downLoad_types.Remove (type);
-		modelType.isDownloading = false;
-		if (modelType.finishHandle != null)
+		downLoadType.isDownloading = false;
+		if (downLoadType.finishHandle != null)
 		{
-			modelType.finishHandle (type);
+			downLoadType.finishHandle (type);
 		}
 	}
 
@@ -234,7 +233,7 @@ public class ResPackHelper : Singleton<ResPackHelper>
 	/// <param name="name">Name.</param>
 	public int GetResSize(long name)
 	{
-		return (int)((name & 0xFFFFFFC0L) >> 6);
+		return (int)((name & 0xFFFFFFC0L) >> ms_bitOffsetSize);
 	}
 
 	/// <summary>
@@ -242,8 +241,7 @@ public class ResPackHelper : Singleton<ResPackHelper>
 	/// </summary>
 	public void LoadResourcesFiles()
 	{
-		VersionHelper.VersionData data = Singleton<VersionHelper>.instance.apkVersion;
-		string name = data.resVersion.ToString ();
+		string name = Singleton<VersionHelper>.instance.apkVersion.resVersion.ToString ();
 
 		TextAsset text = Resources.Load (name) as TextAsset;
 
@@ -299,7 +297,7 @@ public class ResPackHelper : Singleton<ResPackHelper>
 				if (type == 0)
 				{
 					m_down_load_files.Add(hash);
-					m_down_load_size += ((hash & 0xFFFFFFC0L) >> 6);
+					m_down_load_size += ((hash & 0xFFFFFFC0L) >> ms_bitOffsetSize);
 				}
 				// types above 0 are not downloaded during the update: kept per type for the background downloads
 				else
@@ -465,11 +463,11 @@ public class ResPackHelper : Singleton<ResPackHelper>
 
 		if (m_downLoad_types.ContainsKey (type))
 		{
-			ResDownLoadType modelType = m_downLoad_types [type];
+			ResDownLoadType downLoadType = m_downLoad_types [type];
 			m_downLoad_types.Remove (type);
-			if (modelType != null) 
+			if (downLoadType != null) 
 			{
-				modelType.isDownloading = false;
+				downLoadType.isDownloading = false;
 			}
 		}
 	}

@@ -192,9 +192,9 @@ public class ResUpdateHelper : Singleton<ResUpdateHelper>
 	/// <param name="handle">Handle.</param>
 	public void DownLoadResByAll(Utility.ObjectHandler handle)
 	{
-		foreach (KeyValuePair<int, ResPackHelper.ResDownLoadType> key in Singleton<ResPackHelper>.instance.downLoadTypes) 
+		foreach (KeyValuePair<int, ResPackHelper.ResDownLoadType> pair in Singleton<ResPackHelper>.instance.downLoadTypes) 
 		{
-			DownLoadResByTypeLimitSpeed (key.Key, handle, true, Setup.defaultDownLoadSpeed);
+			DownLoadResByTypeLimitSpeed (pair.Key, handle, true, Setup.defaultDownLoadSpeed);
 		}
 	}
 		
@@ -204,9 +204,9 @@ public class ResUpdateHelper : Singleton<ResUpdateHelper>
 	/// <param name="handle">Handle.</param>
 	public void DownLoadResByAllLimitSpeed(Utility.ObjectHandler handle, bool limitSpeed)
 	{
-		foreach (KeyValuePair<int, ResPackHelper.ResDownLoadType> key in Singleton<ResPackHelper>.instance.downLoadTypes) 
+		foreach (KeyValuePair<int, ResPackHelper.ResDownLoadType> pair in Singleton<ResPackHelper>.instance.downLoadTypes) 
 		{
-			DownLoadResByTypeLimitSpeed (key.Key, handle, limitSpeed, Setup.defaultDownLoadSpeed);
+			DownLoadResByTypeLimitSpeed (pair.Key, handle, limitSpeed, Setup.defaultDownLoadSpeed);
 		}
 	}
 
@@ -260,7 +260,7 @@ public class ResUpdateHelper : Singleton<ResUpdateHelper>
 				for (int j = 0; j < downType.res.Count; j++)
 				{
 					ResPackHelper.ResDownLoad res = downType.res[j];
-					ApplyResourceByType (res.name.ToString(), limitSpeed, order, downType.res[j].size, speed);
+					ApplyResourceByType (res.name.ToString(), limitSpeed, order, res.size, speed);
 				}
 
 				m_downLoadingSize += downType.res.Count;
@@ -309,9 +309,8 @@ public class ResUpdateHelper : Singleton<ResUpdateHelper>
 					return;
 				}
 
-				FileStream fs = null;
 				string tmp_path = path + ".tmp";
-				fs = new FileStream(tmp_path, FileMode.Create,FileAccess.Write);
+				FileStream fs = new FileStream(tmp_path, FileMode.Create,FileAccess.Write);
 				fs.Write(data, 0, data.Length);
 				fs.Close();
 				fs.Dispose();

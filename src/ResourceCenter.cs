@@ -40,7 +40,7 @@ public class ResourceCenter : Singleton<ResourceCenter>
     public byte[] LoadFile(string fileName)
     {
         string name = Singleton<CodePackHelper>.instance.GetFileName(Crc.GetCrc(Path.GetFileNameWithoutExtension(fileName)));
-        bool outSide = false;
+        bool outSide;
         string path = CHelper.GetFileUrl(fileName, name, out outSide);
 
         if (outSide)
@@ -56,11 +56,7 @@ public class ResourceCenter : Singleton<ResourceCenter>
                 return null;
             }
 
-            byte[] datas = t.bytes;
-
-            datas = DecryptExDatas(datas);
-
-            return datas;
+            return DecryptExDatas(t.bytes);
 
         }
     }
@@ -73,16 +69,12 @@ public class ResourceCenter : Singleton<ResourceCenter>
 
     public static byte[] ReadFile(string fileName)
     {
-        byte[] data = CHelper.ReadFile(fileName);
-        data = DecryptExDatas(data);
-
-        return data;
+        return DecryptExDatas(CHelper.ReadFile(fileName));
     }
 
     public static byte[] DecryptExDatas(byte[] datas)
     {
-        datas = RC4.DecryptEx(datas, m_secret_key);
-        return datas;
+        return RC4.DecryptEx(datas, m_secret_key);
     }
 
     //////////////////////////////////////////////////////////////////////////

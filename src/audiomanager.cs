@@ -191,8 +191,7 @@ public class AudioManager : Singleton<AudioManager>
                     }
                     return;
                 }
-                AudioClip clip = (obj as AudioClip);
-                PlayBgm(clip);
+                PlayBgm(obj as AudioClip);
             });
         }
     }
@@ -243,8 +242,7 @@ public class AudioManager : Singleton<AudioManager>
                 Logger.Error("-------- AudioManager PlayUISoundByName load music error, name = {0}", name);
                 return;
             }
-            AudioClip clip = (obj as AudioClip);
-            PlayUISound(clip);
+            PlayUISound(obj as AudioClip);
         });
     }
 
@@ -257,8 +255,7 @@ public class AudioManager : Singleton<AudioManager>
                 Logger.Error("-------- AudioManager PlayUISoundByName load music error, name = {0}", name);
                 return;
             }
-            AudioClip clip = (obj as AudioClip);
-            PlaySoundDirect(go, clip);
+            PlaySoundDirect(go, obj as AudioClip);
         });
     }
 

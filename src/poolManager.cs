@@ -41,13 +41,13 @@ public class PoolManager : Singleton<PoolManager>
     [NoToLua]
     public GameObject CheckHasCache(PoolType type, string resName)
     {
-        Dictionary<string, List<GameObject>> poolList;
-        if (!m_map.TryGetValue(type, out poolList))
+        Dictionary<string, List<GameObject>> pools;
+        if (!m_map.TryGetValue(type, out pools))
         {
             return null;
         }
         List<GameObject> list;
-        if (!poolList.TryGetValue(resName, out list))
+        if (!pools.TryGetValue(resName, out list))
         {
             return null;
         }
@@ -61,13 +61,13 @@ public class PoolManager : Singleton<PoolManager>
     [NoToLua]
     public GameObject Spawn(PoolType type, string resName)
     {
-        Dictionary<string, List<GameObject>> poolList;
-        if (!m_map.TryGetValue(type, out poolList))
+        Dictionary<string, List<GameObject>> pools;
+        if (!m_map.TryGetValue(type, out pools))
         {
             return null;
         }
         List<GameObject> list;
-        if (!poolList.TryGetValue(resName, out list))
+        if (!pools.TryGetValue(resName, out list))
         {
             return null;
         }
@@ -103,17 +103,17 @@ public class PoolManager : Singleton<PoolManager>
         go.transform.position = Vector3.zero;
         go.SetActive(false);
         
-        Dictionary<string, List<GameObject>> poolList;
-        if (!m_map.TryGetValue(type, out poolList))
+        Dictionary<string, List<GameObject>> pools;
+        if (!m_map.TryGetValue(type, out pools))
         {
-            poolList = new Dictionary<string, List<GameObject>>();
-            m_map.Add(type, poolList);
+            pools = new Dictionary<string, List<GameObject>>();
+            m_map.Add(type, pools);
         }
         List<GameObject> list;
-        if (!poolList.TryGetValue(resName, out list))
+        if (!pools.TryGetValue(resName, out list))
         {
             list = new List<GameObject>();
-            poolList.Add(resName, list);
+            pools.Add(resName, list);
         }
         // No duplicate check; despawning the same object twice lists it twice.
         list.Add(go);
