@@ -12,16 +12,16 @@ public class TextUnderLine : Text
 	UIVertex[] m_TempVerts = new UIVertex[4];
 	public bool enabledUnderLine = true;
 
-	void AddUnderlineQuad(VertexHelper _VToFill, IList<UIVertex> _VTUT, Vector3 _VStartPos, Vector3 _VEndPos)
+	void AddUnderlineQuad(VertexHelper toFill, IList<UIVertex> underlineVerts, Vector3 startPos, Vector3 endPos)
 	{
-		Vector3[] vVertices = new Vector3[4];
+		Vector3[] positions = new Vector3[4];
 
-		vVertices[0] = _VStartPos;
+		positions[0] = startPos;
 		// The end point is a glyph's fourth vertex, so the bar is stretched by 0.9 of fontSize to
 		// reach past the last glyph; the thickness is 0.1 of fontSize.
-		vVertices[1] = _VEndPos + new Vector3(fontSize * 0.9f, 0f);
-		vVertices[2] = _VEndPos + new Vector3(fontSize * 0.9f, fontSize * 0.1f);
-		vVertices[3] = _VStartPos + new Vector3(0f, fontSize * 0.1f);
+		positions[1] = endPos + new Vector3(fontSize * 0.9f, 0f);
+		positions[2] = endPos + new Vector3(fontSize * 0.9f, fontSize * 0.1f);
+		positions[3] = startPos + new Vector3(0f, fontSize * 0.1f);
 
 		for (int i = 0; i < 4; i++)
 		{
@@ -29,13 +29,13 @@ public class TextUnderLine : Text
 			// the underscore texels stretch across the whole bar.
 			int nIndex = i & 3;
 
-			m_TempVerts[nIndex] = _VTUT[i % 4];
+			m_TempVerts[nIndex] = underlineVerts[i % 4];
 			m_TempVerts[nIndex].color = color;
-			m_TempVerts[nIndex].position = vVertices[i];
+			m_TempVerts[nIndex].position = positions[i];
 
 			if (nIndex == 3)
 			{
-				_VToFill.AddUIVertexQuad(m_TempVerts);
+				toFill.AddUIVertexQuad(m_TempVerts);
 			}
 		}
 	}
@@ -55,8 +55,7 @@ public class TextUnderLine : Text
         cachedTextGenerator.Populate(text, settings);
 
         var rect = rectTransform.rect;
-        var anchorPos = alignment;
-        var textAnchorPivot = GetTextAnchorPivot(anchorPos);
+        var textAnchorPivot = GetTextAnchorPivot(alignment);
 
         Vector2 rtPivot = Vector2.zero;
         rtPivot.x = textAnchorPivot.x == 1 ? rect.xMax : rect.xMin;

@@ -17,7 +17,7 @@ public class UIAnimation : MonoBehaviour
 
 	private Graphic m_graphic;
 
-	private float m_deltaTime;
+	private float m_elapsed;
 	private int m_count;
 
 	// Use this for initialization
@@ -39,7 +39,7 @@ public class UIAnimation : MonoBehaviour
 		
 		if(activeScale || activeCol)
 		{
-			m_deltaTime = 0f;
+			m_elapsed = 0f;
 			m_count = 0;
 		}
 	}
@@ -51,14 +51,14 @@ public class UIAnimation : MonoBehaviour
 		if(!activeScale && !activeCol)
 		return;
 
-		m_deltaTime += Time.deltaTime;
+		m_elapsed += Time.deltaTime;
 
 		// Each elapsed animTime flips direction by bumping m_count; leftover time beyond animTime
 		// is dropped.
-		if(m_deltaTime > animTime)
+		if(m_elapsed > animTime)
 		{
 			m_count ++;
-			m_deltaTime = 0f;
+			m_elapsed = 0f;
 		}
 
 		// Without loop only the first forward pass plays, leaving the values wherever the last
@@ -77,11 +77,11 @@ public class UIAnimation : MonoBehaviour
 
 		if(m_count % 2 == 0)
 		{
-			m_graphic.color = colBegin + (colEnd - colBegin) * (m_deltaTime / animTime);
+			m_graphic.color = colBegin + (colEnd - colBegin) * (m_elapsed / animTime);
 		}
 		else
 		{
-			m_graphic.color =  colEnd + (colBegin - colEnd) * (m_deltaTime / animTime);
+			m_graphic.color =  colEnd + (colBegin - colEnd) * (m_elapsed / animTime);
 		}
 	}
 
@@ -92,11 +92,11 @@ public class UIAnimation : MonoBehaviour
 
 		if(m_count % 2 == 0)
 		{
-			transform.localScale = Vector3.one * (beginScale + (endScale - beginScale) * (m_deltaTime / animTime));
+			transform.localScale = Vector3.one * (beginScale + (endScale - beginScale) * (m_elapsed / animTime));
 		}
 		else
 		{
-			transform.localScale =  Vector3.one * (endScale + (beginScale - endScale) * (m_deltaTime / animTime));
+			transform.localScale =  Vector3.one * (endScale + (beginScale - endScale) * (m_elapsed / animTime));
 		}
 	}
 }

@@ -9,7 +9,7 @@ public class UIMapTransform : MonoBehaviour
     /// <summary>
     /// 点击响应
     /// </summary>
-    public delegate void OnclickHandle(bool success, Vector3 vect3, Vector2 vect2);
+    public delegate void OnclickHandle(bool success, Vector3 groundPos, Vector2 mapLocalPos);
 
     public OnclickHandle onClickHandle = null;
     /// <summary>
@@ -55,9 +55,9 @@ public class UIMapTransform : MonoBehaviour
     /// 初始化地图参数
     /// </summary>
     /// <param name="img">UI图</param>
-    /// <param name="leftButtom">场景地图左下角的点</param>
+    /// <param name="leftBottom">场景地图左下角的点</param>
     /// <param name="rightTop">场景地图右上角的点</param>
-    public void Initialize(RawImage img,Vector3 leftButtom,Vector3 rightTop)
+    public void Initialize(RawImage img,Vector3 leftBottom,Vector3 rightTop)
     {
         m_img_map = img;
         // Scene marker transforms, when assigned, take priority over the corners passed in.
@@ -67,7 +67,7 @@ public class UIMapTransform : MonoBehaviour
         }
         else
         {
-            m_sceneLeftBottom = leftButtom;
+            m_sceneLeftBottom = leftBottom;
         }
         if (sceneRightTop != null)
         {
@@ -82,42 +82,42 @@ public class UIMapTransform : MonoBehaviour
         m_uiWidth = rect.rect.width;
         m_uiHeight = rect.rect.height;
         
-        InitBigMapSzie();
+        InitBigMapSize();
     }
 
     /// <summary>
     /// 重置地图数据
     /// </summary>
-    /// <param name="leftButtom"></param>
+    /// <param name="leftBottom"></param>
     /// <param name="rightTop"></param>
-    public void ResetData(Vector3 leftButtom, Vector3 rightTop)
+    public void ResetData(Vector3 leftBottom, Vector3 rightTop)
     {
-        m_sceneLeftBottom = leftButtom;
+        m_sceneLeftBottom = leftBottom;
         m_sceneRightTop = rightTop;
-        InitBigMapSzie();
+        InitBigMapSize();
     }
 
     /// <summary>
     /// 检测点击的地图对应的遮罩中的点
     /// </summary>
     /// <param name="screenPos"></param>
-    /// <param name="vect3"></param>
-    /// <param name="vect2"></param>
+    /// <param name="groundPos"></param>
+    /// <param name="mapLocalPos"></param>
     /// <returns></returns>
-    public bool CheckClickMapGround(Vector3 screenPos, out Vector3 vect3, out Vector2 vect2)
+    public bool CheckClickMapGround(Vector3 screenPos, out Vector3 groundPos, out Vector2 mapLocalPos)
     {
         // 计算在图片中的X，Y
-        Vector2 backPos;
+        Vector2 localPos;
         // The local point is relative to the minimap's pivot, so it is returned unscaled through
-        // vect2 before being mapped into scene UI space.
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(m_img_map.transform as UnityEngine.RectTransform, screenPos, UIHelper.uiCamera, out backPos);
-        vect2 = backPos;
+        // mapLocalPos before being mapped into scene UI space.
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(m_img_map.transform as RectTransform, screenPos, UIHelper.uiCamera, out localPos);
+        mapLocalPos = localPos;
 
         // Scale from minimap pixels to the scene map's UI span, then offset by the scene's
         // centre, as GetPointInMap does.
-        backPos = m_ratio * backPos + (m_uiLeftBottom + m_uiRightTop) / 2;
-        Vector3 pos = UIScreenToWorldPoint(backPos);
-        if (CheckPosIsInGround(pos, out vect3))
+        localPos = m_ratio * localPos + (m_uiLeftBottom + m_uiRightTop) / 2;
+        Vector3 sceneScreenPos = UIToScreenPoint(localPos);
+        if (CheckPosIsInGround(sceneScreenPos, out groundPos))
         {
             return true;
         }
@@ -127,7 +127,7 @@ public class UIMapTransform : MonoBehaviour
             // take the first ground hit, so a near miss still resolves.
             for (int i = 20; i <= 150; i += 10)
             {
-                if (GetRoundPosition(pos, i, out vect3))
+                if (GetRoundPosition(sceneScreenPos, i, out groundPos))
                 {
                     return true;
                 }
@@ -137,43 +137,43 @@ public class UIMapTransform : MonoBehaviour
     }
 
     // 检测点是否在遮罩里面
-    bool CheckPosIsInGround(Vector3 scenePos, out Vector3 vect3)
+    bool CheckPosIsInGround(Vector3 screenPos, out Vector3 groundPos)
     {
         RaycastHit hit;
-        // scenePos is a screen point here; the ray goes from the scene camera through it and only
-        // hits the ground mask within 1000 units.
-        Ray ray = sceneMapCamera.ScreenPointToRay(scenePos);
+        // The ray goes from the scene camera through the screen point and only hits the ground
+        // mask within 1000 units.
+        Ray ray = sceneMapCamera.ScreenPointToRay(screenPos);
         if (Physics.Raycast(ray, out hit, 1000, Setup.maskGround))
         {
-            vect3 = hit.point;
+            groundPos = hit.point;
             return true;
         }
-        vect3 = Vector3.zero;
+        groundPos = Vector3.zero;
         return false;
     }
 
     /// <summary>
     /// 以某个点为圆心，在一定的半径范围内寻找一个地面上的点
     /// </summary>
-    /// <param name="vect3"></param>
+    /// <param name="screenCenter"></param>
     /// <param name="r"></param>
     /// <param name="groundPos"></param>
     /// <returns></returns>
-    public bool GetRoundPosition(Vector3 vect3, int r, out Vector3 groundPos)
+    public bool GetRoundPosition(Vector3 screenCenter, int r, out Vector3 groundPos)
     {
         // Twelve samples per ring, every 30 degrees, starting on the positive x axis.
         float subDegree = 30;
-        int num = (int)(360f / subDegree);
-        Vector3 scenePos = Vector3.one;
-        for (int i = 0; i < num; i++)
+        int sampleCount = (int)(360f / subDegree);
+        Vector3 screenPos;
+        for (int i = 0; i < sampleCount; i++)
         {
             float angle = i * subDegree * Mathf.PI / 180f;
             float x = r * Mathf.Cos(angle);
             float y = r * Mathf.Sin(angle);
             // Offsets are applied in screen x and y; z drops to zero, which ScreenPointToRay
             // ignores.
-            scenePos = new Vector3(vect3.x + x, vect3.y + y);
-            if (CheckPosIsInGround(scenePos, out groundPos))
+            screenPos = new Vector3(screenCenter.x + x, screenCenter.y + y);
+            if (CheckPosIsInGround(screenPos, out groundPos))
             {
                 return true;
             }
@@ -196,15 +196,14 @@ public class UIMapTransform : MonoBehaviour
         pos -= centerPos;
         // Dividing by m_ratio undoes the scale used on clicks; a ratio of zero gives infinite
         // coordinates.
-        Vector3 newPos = pos / m_ratio;
-        return newPos;
+        return pos / m_ratio;
     }
 
 
     /// <summary>
     /// 初始化大地图的大小参数
     /// </summary>
-    void InitBigMapSzie()
+    void InitBigMapSize()
     {
         m_uiLeftBottom = WorldToUIPoint(m_sceneLeftBottom);
         m_uiRightTop = WorldToUIPoint(m_sceneRightTop);
@@ -218,19 +217,19 @@ public class UIMapTransform : MonoBehaviour
     /// <summary>
     /// 摄像机坐标系转化官UI坐标系
     /// </summary>
-    /// <param name="vect3">摄像机坐标系</param>
+    /// <param name="worldPos">摄像机坐标系</param>
     /// <returns></returns>
-    Vector3 WorldToUIPoint(Vector3 vect3)
+    Vector3 WorldToUIPoint(Vector3 worldPos)
     {
         // Without a camera every corner maps to zero, making the ratio zero.
         if (sceneMapCamera == null)
         {
             return Vector3.zero;
         }
-        Vector3 tempVect = sceneMapCamera.WorldToScreenPoint(vect3);
-        Vector2 vect = new Vector2(tempVect.x, tempVect.y);
+        Vector3 screenPos = sceneMapCamera.WorldToScreenPoint(worldPos);
+        Vector2 screenPoint = new Vector2(screenPos.x, screenPos.y);
         Vector2 result;
-        if(RectTransformUtility.ScreenPointToLocalPointInRectangle(UIHelper.rootCanvas.transform as RectTransform, vect, UIHelper.uiCamera, out result))
+        if(RectTransformUtility.ScreenPointToLocalPointInRectangle(UIHelper.rootCanvas.transform as RectTransform, screenPoint, UIHelper.uiCamera, out result))
         {
             return result;
         }
@@ -240,10 +239,10 @@ public class UIMapTransform : MonoBehaviour
     /// <summary>
     /// UI坐标转换成屏幕坐标
     /// </summary>
-    /// <param name="uiPostion"></param>
+    /// <param name="uiPosition"></param>
     /// <returns></returns>
-    Vector3 UIScreenToWorldPoint(Vector3 uiPostion)
+    Vector3 UIToScreenPoint(Vector3 uiPosition)
     {
-        return RectTransformUtility.WorldToScreenPoint(UIHelper.uiCamera, UIHelper.uiRootCanvas.transform.TransformPoint(uiPostion));
+        return RectTransformUtility.WorldToScreenPoint(UIHelper.uiCamera, UIHelper.uiRootCanvas.transform.TransformPoint(uiPosition));
     }
 }

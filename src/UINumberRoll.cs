@@ -8,7 +8,7 @@ public class UINumberRoll : MonoBehaviour {
     private int m_num;
     private Text m_text;
     private List<int> m_nums = new List<int>();
-    private List<int> m_removeNums = new List<int>();
+    private List<int> m_fixedDigits = new List<int>();
     public bool isEnd = false;
     void Awake()
     {
@@ -42,7 +42,7 @@ public class UINumberRoll : MonoBehaviour {
     void AddNums()
     {
         m_nums.Clear();
-        m_removeNums.Clear();
+        m_fixedDigits.Clear();
         // Digits are stored least significant first, e.g. 305 gives 5, 0, 3.
         int n = m_num;
         while(n>=10)
@@ -57,23 +57,23 @@ public class UINumberRoll : MonoBehaviour {
     IEnumerator PlayAnim()
     {
         WaitForSeconds wfs = new WaitForSeconds(0.06f);
-        int num = 0;
-        int count = 0;
+        int digit = 0;
+        int shown = 0;
         while (m_nums.Count > 0)
         {
-            count = GetNum(num);
-            m_text.text= count.ToString();
+            shown = GetNum(digit);
+            m_text.text= shown.ToString();
             yield return wfs;
             // Each digit counts up from zero to its value before it is fixed and the next, higher
             // digit starts, so 305 shows 0..5, then 5, then 5..305 in hundreds.
-            if (num < m_nums[0])
+            if (digit < m_nums[0])
             {
-                num += 1;
+                digit += 1;
             }
             else
             {
-                m_removeNums.Add(m_nums[0]);
-                num = 0;
+                m_fixedDigits.Add(m_nums[0]);
+                digit = 0;
                 m_nums.RemoveAt(0);
             }
         }
@@ -81,16 +81,16 @@ public class UINumberRoll : MonoBehaviour {
         isEnd = true;
     }
 
-    int GetNum(int num)
+    int GetNum(int digit)
     {
-        // The counting digit sits above the digits already fixed; m_removeNums[i] holds the digit
+        // The counting digit sits above the digits already fixed; m_fixedDigits[i] holds the digit
         // for 10^i.
-        int multNum = num * (int)(System.Math.Pow(10, m_removeNums.Count));
-        for(int i= m_removeNums.Count-1;i>=0;i--)
+        int value = digit * (int)(System.Math.Pow(10, m_fixedDigits.Count));
+        for(int i= m_fixedDigits.Count-1;i>=0;i--)
         {
-            multNum += m_removeNums[i] * (int)(System.Math.Pow(10, i));
+            value += m_fixedDigits[i] * (int)(System.Math.Pow(10, i));
         }
-        return multNum;
+        return value;
     }
 
 }

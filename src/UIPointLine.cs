@@ -140,14 +140,14 @@ public class UIPointLine : MonoBehaviour
 
     private void CreatePoints(Vector3 begin, Vector3 end, bool finish)
     {
-        Vector3 pace = end - begin;
+        Vector3 segment = end - begin;
         Vector3 dir = (end - begin).normalized;
 
         // Dots are placed at whole multiples of spacing; i starts at 1 so the start point is not
         // duplicated by the previous segment's end dot.
-        int num = (int)(pace.magnitude / spacing);
+        int steps = (int)(segment.magnitude / spacing);
 
-        for (int i = 1; i < num; ++i)
+        for (int i = 1; i < steps; ++i)
         {
             GameObject go = GetGameObject();
             go.transform.localPosition = begin + dir * i * spacing;

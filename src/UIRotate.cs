@@ -10,7 +10,7 @@ public class UIRotate : MonoBehaviour
 	// Y轴旋转
     public bool rotateY = false;
     public bool selfRotate = false;
-    private float m_angleDelta = 0;
+    private float m_angle = 0;
     // 旋转速度
     public float speed = 50;
 	// 顺时针方向
@@ -52,35 +52,35 @@ public class UIRotate : MonoBehaviour
         }
         if (clockwise)
         {
-            m_angleDelta -= Time.deltaTime * speed;
+            m_angle -= Time.deltaTime * speed;
             // Reset near a full turn keeps the angle bounded; the snap back to 0 lands at an
             // equivalent orientation.
-            if (m_angleDelta < -360)
+            if (m_angle < -360)
             {
-                m_angleDelta = 0;
+                m_angle = 0;
             }
         }
         else
         {
-            m_angleDelta += Time.deltaTime * speed;
-            if (m_angleDelta > 360)
+            m_angle += Time.deltaTime * speed;
+            if (m_angle > 360)
             {
-                m_angleDelta = 0;
+                m_angle = 0;
             }
         }
 
         // Only one axis turns, checked in the order X, Y, Z.
         if (rotateX)
         {
-            m_angles.x = m_angleDelta;
+            m_angles.x = m_angle;
         }
         else if (rotateY)
         {
-            m_angles.y = m_angleDelta;
+            m_angles.y = m_angle;
         }
         else if (rotateZ)
         {
-            m_angles.z = m_angleDelta;
+            m_angles.z = m_angle;
         }
         transform.localEulerAngles = m_angles;
     }
@@ -90,6 +90,6 @@ public class UIRotate : MonoBehaviour
         // The stored angles and the turned angle reset; the transform changes on the next Update
         // while rotation is active.
         m_angles = m_defAngles;
-        m_angleDelta = 0;
+        m_angle = 0;
     }
 }

@@ -31,21 +31,21 @@ public class UIScaler : MonoBehaviour
         }
 
 
-        Vector3 vect3 = transform.localScale;
+        Vector3 scale = transform.localScale;
 		// 如果当前的宽高比大于参考的则放大物体的宽度
 		if (targetR > refR)
         {
             // Example: 16:9 reference on a 2:1 screen stretches x by 2 / 1.778, about 1.125.
             float scaleX = targetR / refR;
-            vect3.x *= scaleX;
-            transform.localScale = vect3;
+            scale.x *= scaleX;
+            transform.localScale = scale;
         }
 		// 反之放大物体的高度
 		else
         {
             float scaleY = refR / targetR;
-            vect3.y *= scaleY;
-            transform.localScale = vect3;
+            scale.y *= scaleY;
+            transform.localScale = scale;
         }
     }
 

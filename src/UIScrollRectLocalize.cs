@@ -59,24 +59,20 @@ public class UIScrollRectLocalize : MonoBehaviour {
 
     private void DealHorizontal()
     {
-        float length = m_content.rect.width;
         // Index is one-based: index 1 places the content at the start plus offset, each step adds
         // gridLength.
-        Vector3 pos = m_beginPos - new Vector3(GetGridPos(index - 1), 0, 0);
-        m_content.localPosition = pos;
+        m_content.localPosition = m_beginPos - new Vector3(GetGridPos(index - 1), 0, 0);
     }
 
     private void DealVertical()
     {
-        float length = m_content.rect.height;
-        Vector3 pos = m_beginPos + new Vector3(0, GetGridPos(index - 1), 0);
-        m_content.localPosition = pos;
+        m_content.localPosition = m_beginPos + new Vector3(0, GetGridPos(index - 1), 0);
     }
 
-    float GetGridPos(int index)
+    float GetGridPos(int step)
     {
          // Content moves left (negative x) for horizontal and up (positive y) for vertical.
-         return index * gridLength+offset;
+         return step * gridLength+offset;
     }
 
     Vector3 GetLengthSize(RectTransform trans)

@@ -21,18 +21,18 @@ public class UVAnimation : MonoBehaviour {
 	private System.Collections.Generic.List<Material> m_others = new System.Collections.Generic.List<Material>();
 	// Use this for initialization
 	void Start () {
-		Renderer[] renders = null;
+		Renderer[] renderers;
 		if(includeChildren)
 		{
-			renders = this.GetComponentsInChildren<Renderer>(true);
+			renderers = GetComponentsInChildren<Renderer>(true);
 		}
 		else
 		{
-			renders = this.GetComponents<Renderer>();
+			renderers = GetComponents<Renderer>();
 		}
-		for(int i=0;i<renders.Length;++i)
+		for(int i=0;i<renderers.Length;++i)
 		{
-			Renderer r = renders[i];
+			Renderer r = renderers[i];
 			// Renderer.materials hands out per-renderer material instances, which OnDestroy then
 			// destroys.
 			for(int j= 0;j< r.materials.Length;++j)
@@ -70,7 +70,7 @@ public class UVAnimation : MonoBehaviour {
 		{
 			return;
 		}
-        if (this.m_isPlayed && !loop)
+        if (m_isPlayed && !loop)
         {
 			return;
         }

@@ -218,7 +218,7 @@ public class UIHelper
         Transform child = Instantiate(go).transform;
 
         // Passing false keeps local values, and they are then reset explicitly.
-        child.transform.SetParent(parent.transform, false);
+        child.SetParent(parent.transform, false);
         child.gameObject.SetActive(true);
 
         child.localPosition = Vector3.zero;
