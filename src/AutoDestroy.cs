@@ -1,22 +1,22 @@
 using UnityEngine;
 
 public class AutoDestroy : MonoBehaviour {
-	float m_deltime;
+	float m_leftTime;
 	public float time = 1.0f;
 	public bool collect = true;
 
 	void Update() {
 		// The countdown restarts from time on every enable, so a pooled effect gets its full
 		// lifetime each time it is reused.
-		m_deltime = m_deltime - Time.deltaTime;
-		if (m_deltime < 0) {
-			m_deltime = 0;
+		m_leftTime = m_leftTime - Time.deltaTime;
+		if (m_leftTime < 0) {
+			m_leftTime = 0;
 			CollectEffect();
 		}
 	}
 
 	public void OnEnable() {
-		m_deltime = time;
+		m_leftTime = time;
 	}
 
 	public void CollectEffect() {

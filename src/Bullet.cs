@@ -7,7 +7,7 @@ public class Bullet : MonoBehaviour
 	private Transform m_target;
 	private float m_height = 1f;
 	private float m_speed = 1f;
-	private float m_total_time = 0f;
+	private float m_time_left = 0f;
 	private Vector3 m_heightPos = Vector3.zero;
 	private Action m_handle = null;
 
@@ -36,25 +36,25 @@ public class Bullet : MonoBehaviour
 		{
 			// Time left is the larger of the x and z gaps divided by speed, e.g. gaps of 4 and 2
 			// at speed 2 give 2 seconds; height is ignored.
-			m_total_time = Math.Max(Math.Abs(m_target.transform.position.x - transform.position.x) / m_speed, 
-				Math.Abs(m_target.transform.position.z - transform.position.z) / m_speed);
+			m_time_left = Math.Max(Math.Abs(m_target.position.x - transform.position.x) / m_speed, 
+				Math.Abs(m_target.position.z - transform.position.z) / m_speed);
 			Vector3 forward = GetTargetPos() - transform.position;
 
-			// Each frame moves deltaTime/total of the remaining vector, so the bullet covers the
+			// Each frame moves deltaTime/time left of the remaining vector, so the bullet covers the
 			// rest of the way at a steady rate.
-			float progress = Time.deltaTime / m_total_time;
-			Vector3 pos = transform.position + new Vector3(forward.x, forward.y, forward.z) * progress;
+			float progress = Time.deltaTime / m_time_left;
+			Vector3 pos = transform.position + forward * progress;
 
-			// When total time is zero progress is not a number, so rotation and position are left
+			// When the time left is zero progress is not a number, so rotation and position are left
 			// alone and the distance check ends the flight.
-			if(m_total_time != 0)
+			if(m_time_left != 0)
 			{
 				transform.LookAt(pos);
-				transform.position += new Vector3(forward.x, forward.y, forward.z) * progress;
+				transform.position += forward * progress;
 			}
 
 			// Arrival is tested on x and z only, within 0.3 units of the target's feet.
-			if(CheckDistance(transform.position, m_target.transform.position, 0.3f))
+			if(CheckDistance(transform.position, m_target.position, 0.3f))
 			{
 				FlyComplete();
 			}

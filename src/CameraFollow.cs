@@ -46,10 +46,10 @@ public class CameraFollow : MonoBehaviour {
     //缩放功能（放大焦距）
 	private float m_scaleSpeed = 1f;
 	/// <summary>
-	/// These limits clamp the field of view in degrees, not a distance.
+	/// These limits clamp the field of view in degrees.
 	/// </summary>
-	private float m_minDist = 30f;
-	private float m_maxDist = 80f;
+	private float m_minField = 30f;
+	private float m_maxField = 80f;
 	private float m_lastDist = 0f;
 	private float m_curDist = 0f;
 	private float m_field = 0f;
@@ -227,13 +227,13 @@ public class CameraFollow : MonoBehaviour {
 							m_field += Vector2.Distance(m_touches[0].deltaPosition, m_touches[1].deltaPosition) * m_scaleSpeed / 2f;
 						}
 						m_lastDist = m_curDist;
-						if(m_field < m_minDist)
+						if(m_field < m_minField)
 						{
-							m_field = m_minDist;
+							m_field = m_minField;
 						}
-						else if(m_field > m_maxDist)
+						else if(m_field > m_maxField)
 						{
-							m_field = m_maxDist;
+							m_field = m_maxField;
 						}
 
 						Singleton<SceneManager>.instance.sceneCamera.fieldOfView = m_field;

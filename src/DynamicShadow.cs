@@ -21,8 +21,8 @@ public class DynamicShadow : MonoBehaviour
 	private Matrix4x4 m_matVP;
 	private Vector3 m_prePos = Vector3.zero;
 	private Matrix4x4 m_projMatrix;
-	private int m_maxNum = 3;
-	private int m_num;
+	private int m_updateInterval = 3;
+	private int m_frameCount;
 	private Camera m_cameraScene;
 
 	void Start()
@@ -35,9 +35,9 @@ public class DynamicShadow : MonoBehaviour
 		Singleton<SceneManager>.instance.InitDynamicShadow(this);
 		
 		//创建阴影渲染纹理
-		int width = 800;
+		int size = 800;
 		// The shadow camera renders into an 800x800 temporary texture, released in OnDestroy.
-		shadowTexture = RenderTexture.GetTemporary(width, width, 0, RenderTextureFormat.ARGB32);
+		shadowTexture = RenderTexture.GetTemporary(size, size, 0, RenderTextureFormat.ARGB32);
 		shadowTexture.name = "shadowTexture" + GetInstanceID();
 		shadowTexture.isPowerOfTwo = true;
 		shadowTexture.hideFlags = HideFlags.None;
@@ -88,10 +88,10 @@ public class DynamicShadow : MonoBehaviour
 			}
 		}
 		//每隔几帧或目标移动时才计算阴影相关，减少性能消耗
-		if(m_num % m_maxNum == 0 || CheckNeedUpdate())
+		if(m_frameCount % m_updateInterval == 0 || CheckNeedUpdate())
 		{
 			UpdateProj();
-			CreateCameraProjecterMatrix();
+			CreateCameraProjectorMatrix();
 			proj.material.SetMatrix ("ShadowMatrix", m_matVP);
 			if(!cameraShadow.enabled)
 			{
@@ -105,7 +105,7 @@ public class DynamicShadow : MonoBehaviour
 				cameraShadow.enabled = false;
 			}
 		}
-		m_num++;
+		m_frameCount++;
 	}
 	
 	void OnDestroy()
@@ -157,7 +157,7 @@ public class DynamicShadow : MonoBehaviour
 	}
 	
 	//创建相机的矩阵
-	private void CreateCameraProjecterMatrix()
+	private void CreateCameraProjectorMatrix()
 	{
 		//相机空间坐标内的xyz最小、最大值
 		Vector3 max = -Vector3.one * 500000;

@@ -42,7 +42,7 @@ public class Obstacle2TransparentManager : Singleton<Obstacle2TransparentManager
 		Vector3 cam_pos = SceneManager.instance.sceneCamera.transform.position;
 		// Aim one unit above the target's pivot so the ray ends near the body rather than at the
 		// feet.
-		Vector3 t_pos = t.transform.position + Vector3.up;
+		Vector3 t_pos = t.position + Vector3.up;
 		Ray ray = new Ray(cam_pos, t_pos - cam_pos);
 
 		for (int i = 0; i < m_list.Count; i ++) {
