@@ -3,15 +3,15 @@ public class Data9377Wrap
 	public static void Register(LuaInterface.LuaState L)
 	{
 		L.BeginClass(typeof(Data9377), typeof(object));
-		L.RegFunction("GetReferer", new LuaInterface.LuaCSFunction(GetReferer));
-		L.RegFunction("GetADParam", new LuaInterface.LuaCSFunction(GetADParam));
-		L.RegFunction("__tostring", new LuaInterface.LuaCSFunction(LuaInterface.ToLua.op_ToString));
+		L.RegFunction("GetReferer", GetReferer);
+		L.RegFunction("GetADParam", GetADParam);
+		L.RegFunction("__tostring", LuaInterface.ToLua.op_ToString);
 		// The setter is null, so Lua can read instance but never assign it.
-		L.RegVar("instance", new LuaInterface.LuaCSFunction(get_instance), null);
+		L.RegVar("instance", get_instance, null);
 		L.EndClass();
 	}
 
-    [LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
+    [LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	static int GetReferer(System.IntPtr L)
 	{
 		try
@@ -33,7 +33,7 @@ public class Data9377Wrap
 		}
 	}
 
-	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
+	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	static int GetADParam(System.IntPtr L)
 	{
 		try
@@ -50,7 +50,7 @@ public class Data9377Wrap
 		}
 	}
 
-	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
+	[LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
 	static int get_instance(System.IntPtr L)
 	{
 		try

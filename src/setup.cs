@@ -65,8 +65,8 @@ public static class Setup
     /// Masks are bit fields: a layer at index 8 gives 1 &lt;&lt; 8 = 256, and the two-name mask ORs
     /// both bits.
     /// </summary>
-    public static int maskGround = LayerMask.GetMask(new string[] { ground });
-    public static int maskGroundAndSceneObject = LayerMask.GetMask(new string[] { ground, sceneObject });
-    public static int maskCameraRange = LayerMask.GetMask(new string[] { cameraRange });
-    public static int maskMinMap = LayerMask.GetMask(new string[] { minMap });
+    public static int maskGround = LayerMask.GetMask(ground);
+    public static int maskGroundAndSceneObject = LayerMask.GetMask(ground, sceneObject);
+    public static int maskCameraRange = LayerMask.GetMask(cameraRange);
+    public static int maskMinMap = LayerMask.GetMask(minMap);
 }

@@ -8,7 +8,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// J17-J20: UIHelper with UIEventListener and Utility's UI members, the tweens and the UI
+/// UIHelper with UIEventListener and Utility's UI members, the tweens and the UI
 /// components, on objects built here and run through the stand-in's frames.
 /// </summary>
 [Collection("Engine")]

@@ -9,7 +9,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// J21-J22: camera follow and shake, and the world effects, on objects built here around the
+/// Camera follow and shake, and the world effects, on objects built here around the
 /// booted client's scene camera, run through the stand-in's frames.
 /// </summary>
 [Collection("Engine")]
